@@ -1,0 +1,9 @@
+/// <summary>
+/// productId is the store product ID string.
+/// </summary>
+public interface IPaySDK
+{
+    void Pay(string productId);
+    void UseRedemptionCode(string redemptionCode);
+
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The lowercase down is kept as it stands.
+/// </summary>
+public enum MPanelType
+{
+    Full,
+    Middle,
+    Top,
+    down,
+}

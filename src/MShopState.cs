@@ -1,0 +1,8 @@
+/// <summary>
+/// Lock state of a shop item.
+/// </summary>
+public enum MShopState
+{
+    isLocked,
+    unLocked,
+}
