@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -115,6 +115,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform) && !(transform is RectTransform))
             {
                 RectTransform rt = new RectTransform();
+                rt.gameObject = this;
                 rt.CopyFrom(transform);
                 _components[0] = rt;
                 return rt;
@@ -173,8 +174,9 @@ namespace UnityEngine
         {
             foreach (Transform child in transform.Children.ToArray()) Engine.DestroyNow(child.gameObject);
             bool active = activeInHierarchy;
-            foreach (Component c in _components.ToArray()) if (!c._destroyed) Engine.DestroyComponent(c, active);
+            foreach (Component c in _components.Skip(1).ToArray()) if (!c._destroyed) Engine.DestroyComponent(c, active);
             transform.SetParent(null, false, true);
+            transform._destroyed = true;
             base.OnDestroyNow();
         }
     }
