@@ -342,7 +342,7 @@ public partial class BaseStageBlockMgr : BaseBlockMgr
             MTask task = MM.MTaskModule().GetPassLevelTask();
             if (task != null && stageRowdata.sortIndex == task.GetReadOnlyTaskInfo().level)
             {
-                task.AddTaskProcess();
+                task.AddTaskProcess(1);
             }
             // The reward shows only the first time a level gets 3 stars.
             if (preStarsCount < 3)

@@ -27,7 +27,7 @@ public abstract class GameScene : VScene
 			}
 			if (_type2LCameraDict[typeof(GamingCamera)] == null)
 			{
-				_type2LCameraDict[typeof(GamingCamera)] = new GamingCamera(this);
+				_type2LCameraDict[typeof(GamingCamera)] = new GamingCamera(this, null);
 			}
 			return true;
 		}

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using MagicSDK;
 using DG.Tweening;
 using UnityEngine.UI;
 
@@ -43,7 +42,7 @@ public class LorrofenSDK : MagicSingleton<LorrofenSDK>, ISDK, IAdSDK, IPaySDK
             _context = activity.Call<AndroidJavaObject>("getApplicationContext");
             // Registers the callback manager once the activity is known. A call made before Awake
             // has no activity to reach.
-            SetAdCallBack(new MagicSDK.ICallBack(MagicSingleton<LorrofenCallbackManager>.Instance));
+            SetAdCallBack(new ICallBack(MagicSingleton<LorrofenCallbackManager>.Instance));
 
         }
     }
@@ -401,7 +400,7 @@ public class LorrofenSDK : MagicSingleton<LorrofenSDK>, ISDK, IAdSDK, IPaySDK
         SafeActivityCall("gotoMarket");
     }
 
-    public void SetAdCallBack(MagicSDK.ICallBack callback)
+    public void SetAdCallBack(ICallBack callback)
     {
         SafeActivityCall("setAdCallBack", callback);
     }

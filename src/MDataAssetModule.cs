@@ -393,4 +393,36 @@ public class MDataAssetModule :VModule
     Dictionary<int, Color> _range2ColorDict = new Dictionary<int, Color>();
     List<int> _rangeList = new List<int>();
     List<int> _contentList = new List<int>();
+
+    /// <summary>
+    /// A block's color by its number against the highest number on the board: each color sheet
+    /// row's range is an upper bound on the scale of the largest range (ranges 10 to 100 read as
+    /// percent), and the smallest range reached gives the color.
+    /// </summary>
+    public Color GetColor(int number, int highestNum)
+    {
+        if (_rangeList.Count == 0)
+        {
+            foreach (ColorRowData rowData in V.SheetData<ColorSheetData>(string.Empty).rows)
+            {
+                _range2ColorDict[rowData.range] = rowData.color;
+                if (!_rangeList.Contains(rowData.range))
+                {
+                    _rangeList.Add(rowData.range);
+                }
+            }
+            _rangeList.Sort();
+        }
+
+        int maxRange = _rangeList[_rangeList.Count - 1];
+        int value = highestNum > 0 ? number * maxRange / highestNum : maxRange;
+        for (int i = 0; i < _rangeList.Count; i++)
+        {
+            if (value <= _rangeList[i])
+            {
+                return _range2ColorDict[_rangeList[i]];
+            }
+        }
+        return _range2ColorDict[maxRange];
+    }
 }

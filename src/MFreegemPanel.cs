@@ -160,7 +160,7 @@ public class MFreegemPanel : MPanel
         }
         else
         {
-            V.UIModule().OpenPanel<MErrorTipPanel>(args:new ErrorTipArgs(VTools.GetLanguageText(102009), V.Pool<VAtlasPool>().GetSprite(EAtlasType.Game_Atlas.ToString(), "img_caveat")));
+            V.UIModule().OpenPanel<MErrorTipPanel>(loadArgs:new ErrorTipArgs(VTools.GetLanguageText(102009), V.Pool<VAtlasPool>().GetSprite(EAtlasType.Game_Atlas.ToString(), "img_caveat")));
         }
     }
 
@@ -170,7 +170,7 @@ public class MFreegemPanel : MPanel
     /// </summary>
     private void WatchAdSuccessed()
     {
-        V.UIModule().ClosePanel<MFreegemPanel>(isHideAllBottom: true);
+        V.UIModule().ClosePanel<MFreegemPanel>(true);
 
         var MArchiveModule = V.ArchiveModule<MArchiveModule>();
         int newCount= MArchiveModule.MADVideoCount + 1;
@@ -182,7 +182,7 @@ public class MFreegemPanel : MPanel
             MArchiveModule.AddPropBtnCount(1, key);
             MArchiveModule.MADVideoCount++;
             Sprite prop = btnUtil.GetSpriteBySheetKey(key);
-            V.UIModule().OpenPanel<MAdPropPrizePanel>( args:prop);
+            V.UIModule().OpenPanel<MAdPropPrizePanel>( loadArgs:prop);
         }
         else
         {

@@ -67,7 +67,7 @@ public class MGamePanel : MPanel
     {
         List<string> loadComponents = base.PreLoadComponents(args);
 
-        loadComponents.Add(this.V.UIModule().GetUIAssetShortPath("btn_prop_comp", EUIAsset.Component));
+        loadComponents.Add(V.UIModule().GetUIAssetShortPath("btn_prop_comp", EUIAsset.Component));
 
         return loadComponents;
     }
@@ -589,7 +589,7 @@ public class MGamePanel : MPanel
     /// </summary>
     private void Deal2ResetAndUpdateUIComponent()
     {
-        LevelInfoRowData rowdata = this.V.SheetData<LevelInfoSheetData>().GetRowData(_gamingScene.blockMgr.stageKey);
+        LevelInfoRowData rowdata = V.SheetData<LevelInfoSheetData>().GetRowData(_gamingScene.blockMgr.stageKey);
 
         //设置当前的规则序号
         MV.sortindex_text.text = VTools.GetLanguageText(104003) + rowdata.sortIndex;

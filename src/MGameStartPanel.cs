@@ -180,7 +180,7 @@ public class MGameStartPanel : MPanel
         {
 
             //显示错误提示界面
-            V.UIModule().OpenPanel<MErrorTipPanel>(args: new ErrorTipArgs(
+            V.UIModule().OpenPanel<MErrorTipPanel>(loadArgs: new ErrorTipArgs(
                 VTools.GetLanguageText(102009)
                 , V.Pool<VAtlasPool>().GetSprite(EAtlasType.Game_Atlas.ToString(), "img_caveat"))); // 增加错误提示界面资源;
 
@@ -213,7 +213,7 @@ public class MGameStartPanel : MPanel
     {
         // Error path after a failed video; the button is re-enabled so the player can try again.
         MV.addball_button.interactable = true;
-        V.UIModule().OpenPanel<MErrorTipPanel>(direct: true, args: new ErrorTipArgs(//显示错误提示界面
+        V.UIModule().OpenPanel<MErrorTipPanel>(direct: true, loadArgs: new ErrorTipArgs(//显示错误提示界面
                         VTools.GetLanguageText(102012)
                         , V.Pool<VAtlasPool>().GetSprite(EAtlasType.Game_Atlas.ToString(), "img_caveat"))); // 增加错误提示界面资源;
 

@@ -401,7 +401,7 @@ public class MHomePanel : MPanel
            {
                _archiveModule.IsClickFacebook = true;
 
-               V.UIModule().OpenPanel<MGiftTipsPanel>(true, new GiftTipsArgs(_tempType, _reward, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
+               V.UIModule().OpenPanel<MGiftTipsPanel>(true, null, new GiftTipsArgs(_tempType, _reward, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
 
                switch (_tempType)
                {
@@ -444,7 +444,7 @@ public class MHomePanel : MPanel
 
         Debug.Log("----->gotomarket, rate,add coins: " + 500);
 
-        V.UIModule().OpenPanel<MGiftTipsPanel>(true, new GiftTipsArgs(EGiftType.Coin, 500, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
+        V.UIModule().OpenPanel<MGiftTipsPanel>(true, null, new GiftTipsArgs(EGiftType.Coin, 500, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
     }
 
     public void HideRateMarketButton()

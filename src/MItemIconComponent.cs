@@ -101,7 +101,7 @@ public class MItemIconComponent : VPoolUIComponent
                 // its own to stop a repeat.
                 V.ArchiveModule<MArchiveModule>().GameCoin += 100;
 
-                V.UIModule().OpenPanel<MGiftTipsPanel>(true, new GiftTipsArgs(EGiftType.Coin, 100, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
+                V.UIModule().OpenPanel<MGiftTipsPanel>(true, null, new GiftTipsArgs(EGiftType.Coin, 100, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
             }
 
             // Counted on every click that resolves a non-empty link; a click that finds no link

@@ -433,7 +433,7 @@ public class MPropBtnComp : VPoolUIComponent
     private void ShowMoneyNoEnoughTips(int cost)
     {
         // Opens the shop straight away; the cost argument is not passed to it.
-        V.UIModule().OpenPanel<MShopPanel>(direct: true, args: new bool[] { true });
+        V.UIModule().OpenPanel<MShopPanel>(direct: true, loadArgs: new bool[] { true });
         int eventIntro = 1;
         // Guards the cached scene and block manager, since this can run after the scene has
         // changed.

@@ -35,26 +35,26 @@ public static class MagicSDKUtil
 
     public static string MagicGetOnlineParam(string str)
     {
-        return MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.GetOnlineParam(str);
+        return MagicSingleton<MagicSdk>.Instance.GetOnlineParam(str);
     }
 
     public static bool MagicHasVideo()
     {
-        return MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.HasVideo();
+        return MagicSingleton<MagicSdk>.Instance.HasVideo();
     }
 
     public static void MagicShowVideo()
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowVideo();
+        MagicSingleton<MagicSdk>.Instance.ShowVideo();
     }
 
     public static void MagicShowInterstitial()
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowInterstitial();
+        MagicSingleton<MagicSdk>.Instance.ShowInterstitial();
     }
     public static void MagicShowNative(int width, int height, int x, int y)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowNative(width, height, x, y, "main");
+        MagicSingleton<MagicSdk>.Instance.ShowNative(width, height, x, y, "main");
 
     }
     /// <summary>
@@ -62,13 +62,13 @@ public static class MagicSDKUtil
     /// </summary>
     public static void MagicHideNative()
     {
-        MagicSDK.MagicSingleton<MagicSDK.SDKManager>.Instance.HideNative();
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.HideNative();
+        MagicSingleton<SDKManager>.Instance.HideNative();
+        MagicSingleton<MagicSdk>.Instance.HideNative();
     }
 
     public static void MagicShowInterstitial(int type)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowInterstitial(type);
+        MagicSingleton<MagicSdk>.Instance.ShowInterstitial(type);
     }
     private static int _lastBannerType = 0;
     /// <summary>
@@ -77,66 +77,66 @@ public static class MagicSDKUtil
     public static void MagicShowBanner(int type)
     {
         if(type == 1)
-            MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowBannerTop();
+            MagicSingleton<MagicSdk>.Instance.ShowBannerTop();
         else if(type == 0)
-            MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowBanner();
+            MagicSingleton<MagicSdk>.Instance.ShowBanner();
         else
-            MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowBanner();
+            MagicSingleton<MagicSdk>.Instance.ShowBanner();
     }
     public static void MagicSetShowHomeAD(bool need2show)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.SetHomeShowInterstitial(need2show);
+        MagicSingleton<MagicSdk>.Instance.SetHomeShowInterstitial(need2show);
     }
 
     public static void MagicHideBanner()
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.HideBanner();
+        MagicSingleton<MagicSdk>.Instance.HideBanner();
     }
 
     public static bool HasTaskOffer()
     {
-        return MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.HasTaskList();
+        return MagicSingleton<MagicSdk>.Instance.HasTaskList();
     }
 
     public static void ShowTaskOffer(string enterType)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowTaskOffer(enterType);
+        MagicSingleton<MagicSdk>.Instance.ShowTaskOffer(enterType);
     }
 
     public static void MagicShowExit()
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.ShowExit();
+        MagicSingleton<MagicSdk>.Instance.ShowExit();
     }
 
     public static void MagicOnEvent(string firstStr)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.onEvent(firstStr);
+        MagicSingleton<MagicSdk>.Instance.onEvent(firstStr);
     }
 
     public static void MagicOnEvent(string firstStr, string secondStr)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.onEvent(firstStr, secondStr);
+        MagicSingleton<MagicSdk>.Instance.onEvent(firstStr, secondStr);
     }
 
     public static void MagicStartLevel(string level)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.startLevel(level);
+        MagicSingleton<MagicSdk>.Instance.startLevel(level);
     }
 
     public static void MagicFinishLevel(string level)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.finishLevel(level);
+        MagicSingleton<MagicSdk>.Instance.finishLevel(level);
     }
 
     public static void MagicFailLevel(string level)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.failLevel(level);
+        MagicSingleton<MagicSdk>.Instance.failLevel(level);
     }
 
     //统计友盟支付数据
     public static void MagicUMAnalayzForPaySuccess(double money, string itemID, int number, double gameMoney, int source = 1)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance
+        MagicSingleton<MagicSdk>.Instance
 			.UMAnalayzForPaySuccess(money, itemID, number, gameMoney, source);
     }
 
@@ -145,26 +145,26 @@ public static class MagicSDKUtil
     }
     public static void MagicUMSetPlayerLevel(int level)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance
+        MagicSingleton<MagicSdk>.Instance
             .UMSetPlayerLevel(level);
     }
 
     public static void MagicUMUse(string item, int amount, double price)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance
+        MagicSingleton<MagicSdk>.Instance
             .UMUse(item, amount, price);
     }
 
     //检测aso用户刷包
     public static bool MagicGetCheckCtrl()
     {
-        return MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.GetCheckCtrl();
+        return MagicSingleton<MagicSdk>.Instance.GetCheckCtrl();
     }
 
     //打开Facebook
     public static void OpenFaceboolURL(string url)
     {
-        MagicSDK.MagicSingleton<MagicSDK.MagicSdk>.Instance.OpenFacebook(url);
+        MagicSingleton<MagicSdk>.Instance.OpenFacebook(url);
     }
 
 

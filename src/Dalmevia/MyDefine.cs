@@ -291,6 +291,7 @@ namespace Dalmevia
         Auto,//仅4/3G时自动更新，wifi是下载完成
         Wifi,//仅wifi时自动更新，其它类型更新前请求
         Off,//仅不检查更新，
+        Force_Update,
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ namespace Dalmevia
         {
             get
             {
-                if (VEntry.instance.config.assets_update_mode == EAssetsUpdateMode.Force_Update)
+                if (VEntry.instance.config.assets_update_mode == EUpdateMode.Force_Update)
                 {
                     return 999999999;
                 }

@@ -9,7 +9,7 @@ namespace Dalmevia
 {
 	public class VBundleInfo 
 	{
-		public VBundleInfo(string bundleName_, Hash128 hash128_, VBundleInfo parent_)
+		public VBundleInfo(string bundleName_, Hash128 hash128_, VBundleInfo parent_ = null)
 		{
 			bundleName = bundleName_;
 			hash128 = hash128_;

@@ -134,7 +134,7 @@ namespace Dalmevia
                         {
                             // No idle instance is left, so a new clone is made from the cached
                             // asset.
-                            tempGameObject = Instantiate(_path2AssetDict[interim]) as GameObject;
+                            tempGameObject = GameObject.Instantiate(_path2AssetDict[interim]) as GameObject;
                         }
                         tempGameObject.SetActive(true);
                         _path2UsingGameObjectListDict[interim].Add(tempGameObject);
@@ -502,7 +502,7 @@ namespace Dalmevia
                         uint preInstanceCount = _path2PreInstanceCountDict[interim];
                         for (int i = 0; i < preInstanceCount; i++)
                         {
-                            GameObject ins = Instantiate(asset) as GameObject;
+                            GameObject ins = GameObject.Instantiate(asset) as GameObject;
                             ins.transform.SetParent(_instanceRoot.transform);
                             // The idle list must already exist; PreInstances creates it before it
                             // starts the load.

@@ -62,7 +62,7 @@ namespace Dalmevia
             _expireTime += time;
         }
 
-        public bool IsExpired(bool reStart)
+        public bool IsExpired(bool reStart = false)
         {
             if (_isStart && Time.time >= _expireTime)
             {

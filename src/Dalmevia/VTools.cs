@@ -71,7 +71,7 @@ namespace Dalmevia
 		/// <param name="o">目标GameObject</param>
 		/// <param name="layer">layer</param>
 		/// <param name="recurrence">是否要递归设置</param>
-		public static void SetLayer( GameObject o , int layer , bool recurrence = true )
+		public static void SetLayer( GameObject o , int layer = VDefine.Layer_Default , bool recurrence = true )
 		{
 			if ( o != null )
 			{
