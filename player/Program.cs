@@ -42,7 +42,11 @@ namespace BouncePlayer
             }
         }
 
-        static bool Visible(Component c) { return c.gameObject.activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled); }
+        static bool Visible(Component c)
+        {
+            Canvas canvas = c.GetComponentInParent<Canvas>();
+            return c.gameObject.activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled) && (canvas == null || canvas.enabled);
+        }
 
         public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 

@@ -410,14 +410,7 @@ namespace Dalmevia
             // bar to drive.
             GetModule<VUIModule>().OpenPanel<VFirstLoadingPanel>(false, (VPanel obj) =>
             {
-                if (config.canGetServerAssets)
-                {
-                    gameMachine.Enter<VPackAssetsCacheState>(new VGameStateArgs(OnPackAssetCachedComplete, 0, config.canGetServerAssets ? packAssetProgressTotal : packAssetProgressTotal + cdnAssetProgressTotal));
-                }
-                else
-                {
-                    OnAssetsUpdateComplete();
-                }
+                gameMachine.Enter<VPackAssetsCacheState>(new VGameStateArgs(OnPackAssetCachedComplete, 0, config.canGetServerAssets ? packAssetProgressTotal : packAssetProgressTotal + cdnAssetProgressTotal));
             });
         }
 

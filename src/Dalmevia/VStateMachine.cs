@@ -75,7 +75,7 @@ namespace Dalmevia
 
                         if (preState != null)
                         {
-                            RemoveFromDirveList(new VLogic[] { preState }, false);
+                            RemoveFromDirveList(new VLogic[] { preState }, false, false);
 
                             _changeStateList.Add(preState.GetType());
                             _stateMarkList.Add(false);
@@ -111,7 +111,7 @@ namespace Dalmevia
                     {
                         if (targetState.DoLeave(null))
                         {
-                            RemoveFromDirveList(new VLogic[] { targetState }, false);
+                            RemoveFromDirveList(new VLogic[] { targetState }, false, false);
                             _branchStates.Remove(targetState);
                         }
                         else
@@ -174,7 +174,7 @@ namespace Dalmevia
                         _changeStateList.Add(targetType);
                         _stateMarkList.Add(false);
 
-                        RemoveFromDirveList(new VLogic[] { _trunkState }, false);
+                        RemoveFromDirveList(new VLogic[] { _trunkState }, false, false);
                         _trunkState = null;
 
                         return true;
@@ -197,7 +197,7 @@ namespace Dalmevia
                         _changeStateList.Add(targetType);
                         _stateMarkList.Add(false);
 
-                        RemoveFromDirveList(new VLogic[] { _branchStates[i] }, false);
+                        RemoveFromDirveList(new VLogic[] { _branchStates[i] }, false, false);
                         _branchStates.RemoveAt(i);
                         return true;
                     }
