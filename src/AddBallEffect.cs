@@ -18,7 +18,7 @@ public class AddBallEffect : VEffect
         base.InitGameObject();
         if (asyncGameObject != null)
         {
-            var renderer = asyncGameObject.GetComponentInChildren<Renderer>();
+            var renderer = asyncGameObject.GetComponentInChildren<Renderer>(true);
             var rowData = V.SheetData<BallSheetData>().GetRowData(V.ArchiveModule<MArchiveModule>().PrecentBallKey);
             // The texture file name is the skin part of the ball prefab path, so the prefab and
             // the png must share that name.

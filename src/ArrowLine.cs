@@ -43,7 +43,7 @@ public class ArrowLine : BounceEntity
             asyncGameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
             _MLineRenderer = asyncGameObject.GetComponent<LineRenderer>();
 
-            SpriteRenderer[] childSpriteRenderers = asyncGameObject.GetComponentsInChildren<SpriteRenderer>();
+            SpriteRenderer[] childSpriteRenderers = asyncGameObject.GetComponentsInChildren<SpriteRenderer>(true);
             for (int i = 0; i < childSpriteRenderers.Length; i++)
             {
                 if (childSpriteRenderers[i].gameObject.name == "arrow_sprite")

@@ -123,8 +123,8 @@ public class LorrofenCallbackManager : MagicSingleton<LorrofenCallbackManager>, 
                         V.UIModule().OpenPanel<MGiftTipsPanel>(true, null, new GiftTipsArgs(EGiftType.Coin, coinCount, VTools.GetLanguageText(110001), VTools.GetLanguageText(110002)));
                     }
                     break;
-                // Purchase result: "1" to "5" go to the "payCoins" action, "6" to "superAim";
-                // other values are ignored.
+                // Purchase result, by product key: "1" to "5" go to the "payCoins" action, "6" and
+                // "20002" to "superAim", "20001" to "removeAD"; other values are ignored.
                 case 2001:
                     switch (msg)
                     {
@@ -136,7 +136,11 @@ public class LorrofenCallbackManager : MagicSingleton<LorrofenCallbackManager>, 
                             OnAdCallback("payCoins");
                             break;
                         case "6":
+                        case "20002":
                             OnAdCallback("superAim");
+                            break;
+                        case "20001":
+                            OnAdCallback("removeAD");
                             break;
                     }
                     break;

@@ -1562,6 +1562,9 @@ public class MArchiveModule : Dalmevia.VArchiveModule
         {
             DailyLoginDate = DateTime.Now;
             DailyLoginTrack++;
+            // A new day's gift and its ad bonus can be collected again.
+            DailyGiftTrack = 0;
+            DailyGiftAdTrack = 0;
         }
     }
 

@@ -7,6 +7,20 @@ using UnityEngine.Purchasing;
 /// </summary>
 public class MEntry : VEntry
 {
+    private int _saveCheckResult;
+
+    /// <summary>
+    /// The save is checked before any module reads it: with the restart check after a cloud
+    /// archive was applied, else with the open check.
+    /// </summary>
+    protected override void Initialize()
+    {
+        IMES3DataCheck check = VArchiveModule.cloudArchiveApplied ? (IMES3DataCheck)new MES3RestartCheckStrategy(new BBPCoreDataAccess()) : new MES3OpenCheckStrategy(new BBPCoreDataAccess());
+        VArchiveModule.cloudArchiveApplied = false;
+        _saveCheckResult = check.CheckAndBackupES3Data();
+        base.Initialize();
+    }
+
     protected override void AddAllModules()
     {
         base.AddAllModules();
@@ -35,6 +49,8 @@ public class MEntry : VEntry
 
     protected override void LaunchComplete()
     {
+        // The product sheet is loaded now, so the store can be started.
+        iap.RequestInit();
         EnterGamingScene();
     }
 
@@ -48,7 +64,25 @@ public class MEntry : VEntry
         {
             if (complete)
             {
-                V.UIModule().OpenPanel<MHomePanel>();
+                // The online parameters pace the interstitials.
+                MObvevanADModule.InitOnlineParams();
+                MADStartLevelModule.InitOnlineParams();
+                MADGameOverModule.InitOnlineParams();
+                MADGameOverNextModule.InitOnlineParams();
+                MADInGameReplayModule.InitOnlineParams();
+                MADInGameLeaveModule.InitOnlineParams();
+                // The update prompt waits for the home panel, whose opening closes the other panels.
+                V.UIModule().OpenPanel<MHomePanel>(false, home =>
+                {
+                    if (MM.MObvevanModule().CheckAPKVerson())
+                    {
+                        V.UIModule().OpenPanel<MObvevanVersonPanel>();
+                    }
+                });
+                if (_saveCheckResult != 0)
+                {
+                    V.UIModule().OpenPanel<MDataErrorPanel>(true, null, new MDataErrorPanel.ErrorCode(_saveCheckResult));
+                }
             }
         });
     }

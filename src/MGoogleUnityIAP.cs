@@ -53,7 +53,8 @@ public class MGoogleUnityIAP : VUnityIAP
                     break;
                 case IAPREWARD.TYPE_DINGYUE:
                     ar.BeginSubscriptionState();
-                    V.UIModule().ClosePanel(new System.Type[] { typeof(MVipPopPanel), typeof(MVipFullPanel) });
+                    V.UIModule().ClosePanel<MVipPopPanel>();
+                    V.UIModule().ClosePanel<MVipFullPanel>();
                     V.UIModule().OpenPanel<MVipTipPanel>(false, (vpanel) =>
                     {
                         if (ar.MSubscriptionDailyGift == 0)

@@ -107,6 +107,8 @@ public class MHomePanel : MPanel
 
         CheckAndUpdateHasSaveMSG();
 
+        V.ArchiveModule<MArchiveModule>().RefleshDailyLogin();
+
         UpdateUIRedPoint();
 
         UpdateSDKTaskBtnState();
@@ -198,6 +200,8 @@ public class MHomePanel : MPanel
         {
             classicLevelkey = 1;
         }
+        // Past the last level the last level is played again.
+        classicLevelkey = Mathf.Min(classicLevelkey, MM.MDataAssetModule().levelInfoDataList.Count);
 
         LevelInfoRowData levelInfoData = MM.MDataAssetModule().levelInfoDataList[classicLevelkey - 1];
 
@@ -502,7 +506,7 @@ public class MHomePanel : MPanel
         {
             MV.continue_text.text = VTools.GetLanguageText(100005);
 
-            MV.level_text.text = VTools.GetLanguageText(100006) + V.ArchiveModule<MArchiveModule>().UnlockedStageCount;
+            MV.level_text.text = VTools.GetLanguageText(100006) + Mathf.Min(V.ArchiveModule<MArchiveModule>().UnlockedStageCount, MM.MDataAssetModule().levelInfoDataList.Count);
             MV.play_button.onClick.AddListener(OnPlayClassic);
         }
     }

@@ -709,18 +709,18 @@ public class MOverPanel : MPanel
         {
             _adShowState = true;
             Debug.Log("----->展示Over 原生广告");
-            // The SDKManager placement is passed "success" for zero stars and "failed" for any
-            // other count. A null _openArgs skips this call but still reaches MagicShowNative
-            // below.
+            // The SDKManager placement is passed "failed" for zero stars (a lost level) and
+            // "success" for any other count. A null _openArgs skips this call but still reaches
+            // MagicShowNative below.
             if (_openArgs != null)
             {
                 switch (_openArgs.stars)
                 {
                     case 0:
-                        MagicSingleton<SDKManager>.Instance.ShowNative(NWidth, NHeight, NXpos, NYpos, "success");
+                        MagicSingleton<SDKManager>.Instance.ShowNative(NWidth, NHeight, NXpos, NYpos, "failed");
                         break;
                     default:
-                        MagicSingleton<SDKManager>.Instance.ShowNative(NWidth, NHeight, NXpos, NYpos, "failed");
+                        MagicSingleton<SDKManager>.Instance.ShowNative(NWidth, NHeight, NXpos, NYpos, "success");
                         break;
                 }
             }

@@ -268,7 +268,7 @@ public class MPausePanel : MPanel {
             removeSuperAimInactive = false;
         }
 
-        MV.superaim_button.gameObject.SetActive(!removeSuperAimInactive);
+        MV.superaim_button.gameObject.SetActive(removeSuperAimInactive);
     }
 
     private void OnPanelStateChange(VPanel panel, EPanelState state) {

@@ -9,8 +9,8 @@ public class MagicSdk : MagicSingleton<MagicSdk>
 {
 
     /// <summary>
-    /// These handles are only ever read in this file, so every SafeCall variant stays a no-op until
-    /// they are set.
+    /// sdkClass is set in Awake on Android; the other class handles are never set, so their SafeCall
+    /// variants stay no-ops.
     /// </summary>
     private AndroidJavaObject activity;
     private AndroidJavaClass sdkClass;
@@ -38,6 +38,7 @@ public class MagicSdk : MagicSingleton<MagicSdk>
             activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
             // The application context outlives the activity and is what the toast below uses.
             _context = activity.Call<AndroidJavaObject>("getApplicationContext");
+            sdkClass = new AndroidJavaClass("magic.android.sdk.MSDK");
         }
     }
 

@@ -21,6 +21,12 @@ namespace Dalmevia
         List<string> _watingIDList = new List<string>();
         List<System.Action<string, string, bool, string>> _waitingLoadCallBackList = new List<System.Action<string, string, bool, string>>();
 
+        /// <summary>
+        /// Set when a cloud archive has replaced the save and the core restarts on it, so the new
+        /// entry checks the save with the restart check instead of the open check.
+        /// </summary>
+        public static bool cloudArchiveApplied;
+
         public VArchiveModule() { }
 
         /// <summary>
@@ -325,6 +331,7 @@ namespace Dalmevia
                             ES3.Save(EPlayerPrefs.Archive_bind_platform.ToString(), platform);
                             ES3.Save(EPlayerPrefs.Archive_bind_id.ToString(), id);
                         }
+                        cloudArchiveApplied = true;
                         VLaunchManager.instance.ReStart();
                     }
                     else

@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing, UnityEngine.Purchasing.Security) and the app store behind it (StandInStore): it initialises
 // a frame later with the products the game adds and answers every purchase unpaid, unless a test's own call StandInStore.PayNextPurchases(true)
-// lets them pay; paid receipts are signed with the store's key (GooglePlayTangle) and CrossPlatformValidator checks that signature.
+// lets them pay (and DeliverAgain replays a paid order); paid receipts are signed with the store's key (GooglePlayTangle) and
+// CrossPlatformValidator checks that signature.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -110,6 +111,8 @@ namespace UnityEngine.Purchasing
         static RSA _key;
         static readonly List<Action> _next = new List<Action>();
         static readonly Dictionary<string, string> _pending = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> _paid = new Dictionary<string, string>();
+        static Controller _controller;
 
         static StandInStore()
         {
@@ -125,6 +128,13 @@ namespace UnityEngine.Purchasing
         /// <summary>Only a test's own call lets the next purchases be paid; no setting, variable or start reaches it.</summary>
         public static void PayNextPurchases(bool pay) { _pays = pay; }
 
+        /// <summary>For a test: the last paid order of this product reaches the game again, as a replayed order does.</summary>
+        public static void DeliverAgain(string storeSpecificId)
+        {
+            string receipt = _paid[storeSpecificId];
+            _next.Add(() => _controller.Deliver(_controller.products.WithStoreSpecificID(storeSpecificId), receipt));
+        }
+
         internal static RSA Key { get { return _key ?? (_key = RSA.Create(2048)); } }
 
         internal static void Initialize(IStoreListener listener, ProductDefinition[] definitions)
@@ -132,7 +142,7 @@ namespace UnityEngine.Purchasing
             _next.Add(() =>
             {
                 if (definitions.Length == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
-                Controller c = new Controller(listener, new ProductCollection(definitions.Select(d => new Product(d)).ToArray()));
+                Controller c = _controller = new Controller(listener, new ProductCollection(definitions.Select(d => new Product(d)).ToArray()));
                 listener.OnInitialized(c, c);
                 foreach (KeyValuePair<string, string> p in _pending.ToList())
                 {
@@ -179,7 +189,7 @@ namespace UnityEngine.Purchasing
                     {
                         Console.WriteLine("[Store] " + product.definition.storeSpecificId + ": paid");
                         string receipt = Receipt(product);
-                        _pending[product.definition.storeSpecificId] = receipt;
+                        _pending[product.definition.storeSpecificId] = _paid[product.definition.storeSpecificId] = receipt;
                         Deliver(product, receipt);
                     }
                 });

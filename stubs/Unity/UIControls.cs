@@ -6,10 +6,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] bool _interactable = true;
         public Graphic targetGraphic;
+        // A control takes the press itself, so a press handler on a parent (a drag listener) doesn't take its click.
+        protected bool isPointerDown;
+        public virtual void OnPointerDown(PointerEventData eventData) { isPointerDown = true; }
+        public virtual void OnPointerUp(PointerEventData eventData) { isPointerDown = false; }
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
         public Image image { get { return targetGraphic as Image; } }
         public virtual bool IsInteractable() { return _interactable && CanvasGroup.Allow(transform, g => g.interactable); }
