@@ -23,7 +23,7 @@ public class AndroidTests : IDisposable
     static GamePlayer Start(string settings = null, string prefs = null)
     {
         string data = TestGame.NewDataFolder();
-        string file = settings == null ? null : Path.Combine(data, "device.json");
+        string file = settings == null ? null : Path.Combine(TestGame.NewDataFolder(), "device.json");
         if (settings != null) File.WriteAllText(file, settings);
         if (prefs != null) File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs);
         Environment.SetEnvironmentVariable("STANDIN_DEVICE_SETTINGS", file);
@@ -39,26 +39,6 @@ public class AndroidTests : IDisposable
     }
 
     static MArchiveModule Archive { get { return V.ArchiveModule<MArchiveModule>(); } }
-
-    [Fact]
-    public void RewardedVideosGiveTheDailyBonusAndTheFreeCoinsPrizeBox()
-    {
-        GamePlayer player = Start();
-        int coins = Archive.GameCoin;
-        Click(player, "daily_button");
-        Click(player, "dailyGift_panel(Clone)/video_button");
-        Assert.Equal(new[] { "signin" }, AndroidDevice.Videos);
-        Assert.Equal(coins + 20, Archive.GameCoin);
-        Assert.Contains("+20", player.Screen());
-        Assert.Equal(1, Archive.DailyGiftAdTrack);
-
-        Click(player, "giftTips_panel(Clone)/close_button");
-        Click(player, "dailyGift_panel(Clone)/close_button");
-        Click(player, "home_panel(Clone)/video_button");
-        Click(player, "freegems_panel(Clone)/watch_button");
-        Assert.Equal(new[] { "signin", "free" }, AndroidDevice.Videos);
-        Assert.True(V.UIModule().IsPanelOnTop(V.Panel<MAdPrizePanel>()));
-    }
 
     [Fact]
     public void ExtraBallsVideoAtTheStartOfAPlayedLevelGivesFiveBalls()

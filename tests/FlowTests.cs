@@ -56,7 +56,7 @@ public class FlowTests
         return scene;
     }
 
-    // A block touches the fail line; the revive countdown runs, so only a second of frames follows.
+    // A block touches the fail line. Settle, not Idle: Idle would run the revive countdown out.
     static void BlockReachesFailLine(GamePlayer player, GamingScene scene)
     {
         scene.EntityContactFailLine(Object.FindObjectsOfType<Collider2D>().First(c => c.gameObject.layer == 11 && c.gameObject.activeInHierarchy));
@@ -73,10 +73,10 @@ public class FlowTests
         player.Idle();
         string stages = player.Screen();
         Assert.Contains("1/30", stages);
-        Assert.Contains(FirstStageRow + " (disabled)", stages);
+        Assert.Contains(FirstStageRow + " (disabled)", stages); // the later rows, locked, share the first row's path
         Click(player, FirstStageRow);
         Assert.Contains("0 / 9", player.Screen());
-        Click(player, "item_chall_comp(Clone)/play_button");
+        Click(player, "item_chall_comp(Clone)/play_button"); // the end of the path picks the last item, level 3
         Assert.True(OnTop<MChallengePanel>());
         Click(player, FirstLevel);
         Assert.True(OnTop<MGameStartPanel>());
@@ -172,7 +172,7 @@ public class FlowTests
         Assert.Equal(100, Archive.GameCoin);
         Assert.False(prop.interactable);
 
-        prop.interactable = true;
+        prop.interactable = true; // as the next turn's idle buttons are
         Click(player, FirstProp);
         Assert.Equal(70, Archive.GameCoin);
 

@@ -30,6 +30,13 @@ public class PlayTests
         player.Command("down 360 " + fromY);
         player.Command(FormattableString.Invariant($"drag {x} {y}"));
         player.Command(FormattableString.Invariant($"up {x} {y}"));
+        player.Frames(2); // the shot leaves on the frame after the release
+    }
+
+    /// <summary>Runs until the turn has ended: every ball home and the board moved down a row.</summary>
+    static void EndOfTurn(GamePlayer player)
+    {
+        for (int i = 0; i < 300 && !(Scene.ballMgr.isReady && Scene.blockMgr.isReady); i++) player.Frames(10);
     }
 
     /// <summary>The numbers on the board: "x, y: n" for each block the screen shows.</summary>
@@ -65,12 +72,16 @@ public class PlayTests
         Assert.Contains("-1.56, 2.62: 1", Board(player));
         Assert.Contains("1 rows left", player.Screen());
 
-        Drag(player, 103.5f); // from the ball at (0, -3.9) to the block at (-1.56, 2.62)
+        player.Command("down 360 400");
+        player.Command("drag 290 692"); // 103.5 degrees: from the ball at (0, -3.9) to the block at (-1.56, 2.62)
+        SpriteRenderer arrow = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Single(s => s.name == "arrow_sprite");
+        Assert.InRange(arrow.size.y, 6, 7); // the aim line reaches the block
+        player.Command("up 290 692");
         player.Frames(7);
         Assert.Single(FlyingBalls());
         player.Frames(8);
         Assert.Equal(3, FlyingBalls().Length);
-        player.Idle();
+        EndOfTurn(player);
 
         string[] board = Board(player);
         Assert.DoesNotContain("-1.56, 1.84: 1", board); // the block hit, one row lower now
@@ -90,7 +101,7 @@ public class PlayTests
         string data = TestGame.NewDataFolder();
         GamePlayer player = Level(data);
         Drag(player, 103.5f);
-        player.Idle();
+        EndOfTurn(player);
         string[] board = Board(player);
         int score = Scene.blockMgr.presentScore;
 
@@ -103,12 +114,12 @@ public class PlayTests
         Assert.Equal(score, Scene.blockMgr.presentScore);
 
         Drag(player, 90);
-        player.Idle();
+        EndOfTurn(player);
         Assert.Equal(2, V.ArchiveModule<MArchiveModule>().GetStageMessageFromJsonUtility()._parentDownCount);
     }
 
     [Fact]
-    public void TheGoldAimTrialStartsOnLevelTenAndLengthensTheAimLine()
+    public void TheGoldAimTrialStartsOnLevelTenWithItsCountdownAndTurnsTheAimLineGold()
     {
         GamePlayer player = Level(null, 10);
         Assert.Contains("Super Aim is yours to try for 10 minutes!", player.Screen());
@@ -135,9 +146,30 @@ public class PlayTests
         GamePlayer player = Level();
         Assert.Contains("X3", player.Screen());
         Drag(player, 90); // straight up through the prop at (0, 2.62)
-        player.Idle();
+        EndOfTurn(player);
         Assert.Equal(4, Scene.ballMgr.ballsCount);
         Assert.Contains("X4", player.Screen());
+    }
+
+    [Fact]
+    public void LevelDataFillsTheGridFromTheBottomRowUpAndUnreadableDataUnlocksTheNextLevel()
+    {
+        GamePlayer player = Level();
+        // Level 1's rows 2 and 1 (of 10) are the top two of the nine rows shown; row 0 is the one left to come.
+        Assert.Equal(new[] { "-1.56, 2.62: 1", "-2.34, 3.40: 1", "-3.12, 2.62: 1", "1.56, 2.62: 1", "2.34, 3.40: 1", "3.12, 2.62: 1" }, Board(player));
+        Assert.Contains("1 rows left", player.Screen());
+
+        player = TestGame.Start();
+        V.ArchiveModule<MArchiveModule>().UnlockedStageCount = 2;
+        LevelInfoRowData level2 = V.SheetData<LevelInfoSheetData>().GetRowData(1002);
+        string numbers = level2.numberConfig;
+        try
+        {
+            level2.numberConfig = "1,2";
+            player.Command("click home_panel(Clone)/play_button");
+            Assert.Equal(3, V.ArchiveModule<MArchiveModule>().UnlockedStageCount);
+        }
+        finally { level2.numberConfig = numbers; }
     }
 
     [Fact]
@@ -160,19 +192,20 @@ public class PlayTests
     }
 
     [Fact]
-    public void NoShotFromATouchOutsideThePlayBandOrADragInsideTheDeadZoneInEitherStyle()
+    public void NoShotFromATouchReleasedOutsideThePlayBandOrADragInsideTheDeadZoneInEitherStyle()
     {
         GamePlayer player = Level();
-        float below = Scene.TopRate * Screen.height - 20;
-        Drag(player, 90, 300, below);
-        Drag(player, 90, 40);
+        float below = Scene.TopRate * Screen.height - 20; // under the play band, over the prop buttons
+        Drag(player, -90, 400 - below); // pressed in the band, released under it
+        Drag(player, 90, 40); // shorter than the dead zone
         player.Frames(30);
         Assert.True(Scene.ballMgr.isReady);
         Assert.Empty(FlyingBalls());
 
         Assert.Equal("", player.Command("click ballctrl_image"));
         Assert.Equal(0, V.ArchiveModule<MArchiveModule>().BallMgrCtrl);
-        player.Command(FormattableString.Invariant($"down 360 {below}"));
+        player.Command("down 360 900");
+        player.Command(FormattableString.Invariant($"drag 360 {below}"));
         player.Command(FormattableString.Invariant($"up 360 {below}"));
         player.Frames(30);
         Assert.True(Scene.ballMgr.isReady);
@@ -203,7 +236,7 @@ public class PlayTests
     {
         GamePlayer player = Level();
         Drag(player, 90);
-        player.Idle();
+        EndOfTurn(player);
         Scene.blockMgr.HitAllBlocks(0, true);
         Drag(player, 90);
         player.Idle();

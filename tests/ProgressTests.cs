@@ -27,6 +27,21 @@ public class ProgressTests
         return player.Screen().Replace("\r", "");
     }
 
+    static void OpenSkinShop(GamePlayer player)
+    {
+        Click(player, "home_panel(Clone)/shop_button");
+        Click(player, "shop_panel(Clone)/skinshop_button");
+    }
+
+    /// <summary>Opens the home panel again, as coming back to it from a level does, so it reads the save anew.</summary>
+    static void ReopenHome(GamePlayer player)
+    {
+        V.UIModule().ClosePanel<MHomePanel>();
+        player.Idle();
+        V.UIModule().OpenPanel<MHomePanel>();
+        player.Idle();
+    }
+
     const string TaskRows = "task_panel_canvas/task_panel(Clone)/scroll_scrollrect/Viewport/Content";
     const string SkinCells = "shop_panel_canvas/shop_panel(Clone)/skin_scrollrect/Viewport/Content";
 
@@ -43,8 +58,7 @@ public class ProgressTests
         level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
         scene.Deal2FinishedGame();
         player.Idle();
-        V.UIModule().OpenPanel<MHomePanel>();
-        player.Idle();
+        ReopenHome(player);
 
         string tasks = Click(player, "home_panel(Clone)/task_button");
         Assert.Contains("Collect 5 stars\n  text   3/5", tasks);
@@ -89,14 +103,18 @@ public class ProgressTests
     public void ABallSkinUnlocksWithEnoughCoinsIsSelectedAndTheBallsChange()
     {
         GamePlayer player = TestGame.Start();
-        Click(player, "home_panel(Clone)/shop_button");
-        Click(player, "shop_panel(Clone)/skinshop_button");
+        OpenSkinShop(player);
         Archive.GameCoin = 250;
         Tap(SkinCells, 1, "select_button");
         player.Idle();
         Assert.Equal(50, Archive.GameCoin);
         Assert.True(Archive.IsUnlockedBall(10002));
         Assert.Equal(10002, Archive.PrecentBallKey);
+        Tap(SkinCells, 0, "select_button");
+        Assert.Equal(10001, Archive.PrecentBallKey);
+        Tap(SkinCells, 1, "select_button");
+        Assert.Equal(10002, Archive.PrecentBallKey);
+        Assert.Equal(50, Archive.GameCoin);
         V.UIModule().ClosePanel<MShopPanel>();
         player.Idle();
         Click(player, "home_panel(Clone)/play_button");
@@ -145,8 +163,7 @@ public class ProgressTests
     {
         GamePlayer player = TestGame.Start();
         Archive.GameCoin = 200;
-        Click(player, "home_panel(Clone)/shop_button");
-        Click(player, "shop_panel(Clone)/skinshop_button");
+        OpenSkinShop(player);
         Tap(SkinCells, 1, "select_button");
         V.UIModule().ClosePanel<MShopPanel>();
         player.Idle();
@@ -173,10 +190,7 @@ public class ProgressTests
 
         Archive.DailyLoginDate = DateTime.Now.AddDays(-1);
         V.UIModule().ClosePanel<MDailyGiftPanel>();
-        V.UIModule().ClosePanel<MHomePanel>();
-        player.Idle();
-        V.UIModule().OpenPanel<MHomePanel>();
-        player.Idle();
+        ReopenHome(player);
         Click(player, "home_panel(Clone)/daily_button");
         Click(player, "dailyGift_panel(Clone)/collect_button");
         Assert.Equal(2, Archive.DailyLoginTrack);
@@ -199,10 +213,7 @@ public class ProgressTests
 
         Archive.MADVideoCount = 15;
         V.UIModule().ClosePanel<MAdPropPrizePanel>();
-        V.UIModule().ClosePanel<MHomePanel>();
-        player.Idle();
-        V.UIModule().OpenPanel<MHomePanel>();
-        player.Idle();
+        ReopenHome(player);
         Assert.DoesNotContain("home_panel(Clone)/video_button", player.Screen());
     }
 
@@ -211,8 +222,7 @@ public class ProgressTests
     {
         GamePlayer player = TestGame.Start();
         Archive.GameCoin = 199;
-        Click(player, "home_panel(Clone)/shop_button");
-        Click(player, "shop_panel(Clone)/skinshop_button");
+        OpenSkinShop(player);
         Tap(SkinCells, 1, "select_button");
         player.Idle();
         Assert.Contains("Not enough coins", player.Screen());
@@ -224,7 +234,7 @@ public class ProgressTests
     [Fact]
     public void AfterAGameTheSaveIsBackedUpAndAtStartLostProgressIsRepairedFromTheBackup()
     {
-        string data = TestGame.NewDataFolder(), save = Path.Combine(data, "SaveFile.es3");
+        string data = TestGame.NewDataFolder();
         GamePlayer player = TestGame.Start(data);
         Archive.UnlockedStageCount = 5;
         Archive.GameCoin = 300;

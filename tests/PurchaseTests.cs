@@ -24,6 +24,13 @@ public class PurchaseTests : IDisposable
         player.Idle();
     }
 
+    /// <summary>A purchase button, then one second: the store answers and the game's tips show (an error tip closes itself after three).</summary>
+    static void Buy(GamePlayer player, string path)
+    {
+        Assert.Equal("", player.Command("click " + path));
+        player.Frames(60);
+    }
+
     static GamingScene StartLevel(GamePlayer player)
     {
         Click(player, "home_panel(Clone)/play_button");
@@ -62,7 +69,7 @@ public class PurchaseTests : IDisposable
         StandInStore.PayNextPurchases(true);
         StartLevel(player);
         Click(player, "pause_button");
-        Click(player, "pause_panel(Clone)/removead_button");
+        Buy(player, "pause_panel(Clone)/removead_button");
         Assert.True(Archive.IsRemovedAd());
         Assert.Contains("Ads removed!", player.Screen());
         Click(player, "error_tips_panel(Clone)/close_button");
@@ -101,12 +108,12 @@ public class PurchaseTests : IDisposable
         Assert.Contains("Starter pack 50% off", screen);
         Assert.Matches(@"Limited offer\n  text   23:\d\d:\d\d", screen);
 
-        Click(player, "promotion_panel(Clone)/buy_button");
+        Buy(player, "promotion_panel(Clone)/buy_button");
         Assert.Contains("Purchase failed", player.Screen());
         Click(player, "error_tips_panel(Clone)/close_button");
         int coins = Archive.GameCoin;
         StandInStore.PayNextPurchases(true);
-        Click(player, "promotion_panel(Clone)/buy_button");
+        Buy(player, "promotion_panel(Clone)/buy_button");
         Assert.Equal(coins + 600, Archive.GameCoin);
         Assert.DoesNotContain("Starter pack", player.Screen());
     }
