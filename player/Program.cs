@@ -87,6 +87,13 @@ namespace BouncePlayer
         public GameObject FindButton(string path)
         {
             List<Button> all = Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<Button>()).Where(Visible).ToList();
+            int hash = path.LastIndexOf('#'), n;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n))
+            {
+                // PATH#N: the Nth of the buttons that share the path, in screen order.
+                string p = path.Substring(0, hash);
+                return all.Where(x => PathOf(x.transform) == p || PathOf(x.transform).EndsWith("/" + p)).Skip(n - 1).Select(x => x.gameObject).FirstOrDefault();
+            }
             Button b = all.FirstOrDefault(x => PathOf(x.transform) == path) ?? all.LastOrDefault(x => PathOf(x.transform).EndsWith("/" + path));
             return b == null ? null : b.gameObject;
         }

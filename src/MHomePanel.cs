@@ -481,7 +481,7 @@ public class MHomePanel : MPanel
         }
 
         MV.play_button.onClick.RemoveAllListeners();
-        if (_stageSortIndex > 0 && _stageSortIndex < MM.MDataAssetModule().levelInfoDataList.Count)//存档过关了
+        if (_stageSortIndex > 0 && _stageSortIndex <= MM.MDataAssetModule().levelInfoDataList.Count)//存档过关了
         {
             int luckyStageKey = MM.MDataAssetModule().levelInfoDataList[_stageSortIndex - 1].key;
 
