@@ -44,7 +44,7 @@ public class MRevivePanel : MPanel {
         MV.currency_button.onClick.AddListener(OnPayCoinReviveGame);
         MV.close_button.onClick.AddListener(OnOverGame);
         MV.shop_button.onClick.AddListener(OnClickOpenShop);
-        // Video-first is the default; Open picks the strategy again on each opening.
+        // Video-first is the default. Open recreates the strategy if it is missing.
         _UIReviveStrategy = new FirstVideoReviveStrategy(MV.video_button, MV.currency_button);
 
         V.ArchiveModule<MArchiveModule>().onUpdateCoinText += OnUpdateCoins;
@@ -62,10 +62,9 @@ public class MRevivePanel : MPanel {
         // args[0] must be a ReviveArgs; anything else leaves this null and the next lines fail.
         _reviveArgs = args[0] as ReviveArgs;
 
-        // Without a revive video ready only the coin button is offered.
-        _UIReviveStrategy = MagicSingleton<SDKManager>.Instance.HasRewardAd("relive")
-            ? (UIReviveStrategy)new FirstVideoReviveStrategy(MV.video_button, MV.currency_button)
-            : new OnlyCoinReviveStrategy(MV.video_button, MV.currency_button);
+        if (_UIReviveStrategy == null) {
+            _UIReviveStrategy = new FirstVideoReviveStrategy(MV.video_button, MV.currency_button);
+        }
 
         // 更新复活按钮状态
         _UIReviveStrategy.AdaptBtnShowStyle(_reviveArgs.ReviveState);
