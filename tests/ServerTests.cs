@@ -83,7 +83,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
     }
 
     [Fact]
-    public void LevelStartFailAndFinishSendTheirStatistics()
+    public void LevelFailAndFinishSendTheirStatisticsWithThePlayCount()
     {
         BouncePlayer.GamePlayer player = TestGame.Start();
         int sent = _servers.Stats().Length;
