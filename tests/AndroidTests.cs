@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 /// <summary>The Android side (jobs 16 SDK coin packs, 17, 18, 19, 21, 23) from the player, then the SDK callback rules.</summary>
 public class AndroidTests : IDisposable
@@ -30,12 +31,6 @@ public class AndroidTests : IDisposable
         foreach (var list in new[] { AndroidDevice.Calls, AndroidDevice.Videos, AndroidDevice.Interstitials, AndroidDevice.Natives, AndroidDevice.Payments, AndroidDevice.RedemptionCodes, AndroidDevice.Toasts })
             list.Clear();
         return TestGame.Start(data);
-    }
-
-    static void Click(GamePlayer player, string path)
-    {
-        Assert.Equal("", player.Command("click " + path));
-        player.Idle();
     }
 
     static MArchiveModule Archive { get { return V.ArchiveModule<MArchiveModule>(); } }

@@ -22,8 +22,7 @@ public class ProgressTests
 
     static string Click(GamePlayer player, string path)
     {
-        Assert.Equal("", player.Command("click " + path));
-        player.Idle();
+        TestGame.Click(player, path);
         return player.Screen().Replace("\r", "");
     }
 

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static TestGame;
 
 /// <summary>Purchases (job 16) through the game's own code: Unity IAP answers unpaid unless a test sets the store to pay.</summary>
 public class PurchaseTests : IDisposable
@@ -18,24 +19,11 @@ public class PurchaseTests : IDisposable
 
     static MArchiveModule Archive { get { return V.ArchiveModule<MArchiveModule>(); } }
 
-    static void Click(GamePlayer player, string path)
-    {
-        Assert.Equal("", player.Command("click " + path));
-        player.Idle();
-    }
-
     /// <summary>A purchase button, then one second: the store answers and the game's tips show (an error tip closes itself after three).</summary>
     static void Buy(GamePlayer player, string path)
     {
         Assert.Equal("", player.Command("click " + path));
         player.Frames(60);
-    }
-
-    static GamingScene StartLevel(GamePlayer player)
-    {
-        Click(player, "home_panel(Clone)/play_button");
-        Click(player, "gamestart_panel(Clone)/play_button");
-        return (GamingScene)V.SceneMudule().currentScene;
     }
 
     [Fact]

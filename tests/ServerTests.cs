@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using Dalmevia;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>The servers stand-in on a free local port for these tests (built with them: Tests.csproj references it),
 /// with STANDIN_HOSTS pointing every server host the code names at it. Closing its standard input stops it.</summary>
@@ -52,15 +53,6 @@ public class ServerTests : IClassFixture<ServersStandIn>
     readonly ServersStandIn _servers;
     public ServerTests(ServersStandIn servers) { _servers = servers; }
 
-    static GamingScene StartLevel1(BouncePlayer.GamePlayer player)
-    {
-        Assert.Equal("", player.Command("click home_panel(Clone)/play_button"));
-        player.Idle();
-        Assert.Equal("", player.Command("click gamestart_panel(Clone)/play_button"));
-        player.Idle();
-        return (GamingScene)V.SceneMudule().currentScene;
-    }
-
     [Fact]
     public void ServerTimeIsReadAtStartAndAgainOnResume()
     {
@@ -87,7 +79,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
     {
         BouncePlayer.GamePlayer player = TestGame.Start();
         int sent = _servers.Stats().Length;
-        GamingScene scene = StartLevel1(player);
+        GamingScene scene = StartLevel(player);
         scene.Deal2OverGame();
         player.Idle();
         string[] stats = _servers.Stats();
@@ -96,7 +88,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
         Assert.Contains("&i_param4=2&", stats.Last());
         Assert.Contains("&i_param11=1&", stats.Last());
 
-        scene = StartLevel1(TestGame.Start());
+        scene = StartLevel(TestGame.Start());
         var level = (BaseStageBlockMgr)scene.blockMgr;
         level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
         scene.Deal2FinishedGame();
@@ -110,7 +102,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
     {
         int sent = _servers.Stats().Length;
         BouncePlayer.GamePlayer player = TestGame.Start();
-        StartLevel1(player).Deal2FinishedGame();
+        StartLevel(player).Deal2FinishedGame();
         player.Idle();
         Assert.Equal(sent, _servers.Stats().Length);
     }
@@ -164,7 +156,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
         try
         {
             BouncePlayer.GamePlayer player = TestGame.Start();
-            StartLevel1(player).Deal2OverGame();
+            StartLevel(player).Deal2OverGame();
             player.Idle();
             Assert.Equal(0, answers);
             Assert.Equal(sent, _servers.Stats().Length);
