@@ -43,15 +43,15 @@ namespace UnityEngine
         /// <summary>Only a test's own call lets the next payments succeed; no setting, variable or start reaches it.</summary>
         public static void PayNextPayments(bool pay) { _pays = pay; }
 
+        static readonly string DefaultSettings = Application.FindUp("stubs/device.json");
+
         static Settings Current
         {
             get
             {
                 string path = Environment.GetEnvironmentVariable("STANDIN_DEVICE_SETTINGS");
-                if (string.IsNullOrEmpty(path))
-                    for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null && path == null; d = d.Parent)
-                        if (File.Exists(Path.Combine(d.FullName, "stubs", "device.json"))) path = Path.Combine(d.FullName, "stubs", "device.json");
-                DateTime time = path != null && File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
+                if (string.IsNullOrEmpty(path)) path = DefaultSettings;
+                DateTime time = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
                 if (_settings == null || path != _settingsPath || time != _settingsTime)
                 {
                     _settings = (time == DateTime.MinValue ? null : JsonConvert.DeserializeObject<Settings>(File.ReadAllText(path))) ?? new Settings();

@@ -18,13 +18,18 @@ namespace UnityEngine
     public static class Application
     {
         static string Env(string name, string fallback) { string v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? fallback : v; }
-        static string FindUp(string rel)
+        /// <summary>A folder or file of the checkout this runs from, looked for upwards from the program's folder.</summary>
+        internal static string FindUp(string rel)
         {
             for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-                if (Directory.Exists(Path.Combine(d.FullName, rel))) return Path.Combine(d.FullName, rel);
+            {
+                string p = Path.Combine(d.FullName, rel);
+                if (Directory.Exists(p) || File.Exists(p)) return p;
+            }
             return Path.GetFullPath(rel);
         }
-        public static string streamingAssetsPath { get { return Env("STANDIN_STREAMING", FindUp("src/StreamingAssets")); } }
+        static readonly string DefaultStreamingAssets = FindUp("src/StreamingAssets");
+        public static string streamingAssetsPath { get { return Env("STANDIN_STREAMING", DefaultStreamingAssets); } }
         public static string persistentDataPath
         {
             get { string p = Path.GetFullPath(Env("STANDIN_DATA", Path.Combine(Path.GetTempPath(), "bounce-data"))); Directory.CreateDirectory(p); return p; }
