@@ -163,7 +163,16 @@ public class FlowTests
     public void APropIsTakenFromInventoryThenPaidWithCoinsElseTheShopOpens()
     {
         GamePlayer player = TestGame.Start();
-        StartFirstLevel(player);
+        GamingScene scene = StartFirstLevel(player);
+        // The fourth prop lowers every block's number by its row's percentage (50).
+        BaseBlock[] blocks = Object.FindObjectsOfType<Transform>().Where(t => t.parent != null && t.parent.name == "砖块们的爸爸")
+            .Select(t => scene.blockMgr.GetEntityByTransform<BaseBlock>(t)).Where(b => b != null && !b.isDestroyed).ToArray();
+        foreach (BaseBlock b in blocks) b.number = 9;
+        Archive.GameCoin = 40;
+        Click(player, FirstProp + "#4");
+        Assert.All(blocks, b => Assert.Equal(4, b.number));
+        Assert.Equal(0, Archive.GameCoin);
+
         Button prop = player.FindButton(FirstProp).GetComponent<Button>();
         Archive.AddPropBtnCount(1, MPropBtnUtil.KEYOnChangeBlocks);
         Archive.GameCoin = 100;
