@@ -332,8 +332,8 @@ public partial class BaseStageBlockMgr : BaseBlockMgr
         // the same stars twice.
         if (newStarCount > preStarsCount)
         {
-            archiveModule.SetStageStarsByIndexToJson((uint)stageRowdata.sortIndex, (uint)newStarCount);
             archiveModule.AddTempAllStarsCount(newStarCount - preStarsCount);
+            archiveModule.SetStageStarsByIndexToJson((uint)stageRowdata.sortIndex, (uint)newStarCount);
             MM.MTaskModule().GetAddStarsTask().AddTaskProcess(newStarCount - preStarsCount);
         }
 

@@ -127,9 +127,18 @@ public class ProgressTests
     {
         string data = TestGame.NewDataFolder();
         GamePlayer player = TestGame.Start(data);
+        GamingScene scene = TestGame.StartLevel(player);
+        var level = (BaseStageBlockMgr)scene.blockMgr;
+        level.HitAllBlocks(0, true);
+        player.Frames(2);
+        level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
+        scene.Deal2FinishedGame();
+        player.Idle();
+        Click(player, "over_panel(Clone)/back_button");
         Archive.GameCoin = 123;
         string profile = Click(player, "home_panel(Clone)/player_button");
-        Assert.Contains("Levels unlocked\n  text   1/", profile);
+        Assert.Contains("Levels unlocked\n  text   2/", profile);
+        Assert.Contains("Stars\n  text   3/90", profile);
         Assert.Contains("Coins\n  text   123", profile);
         Click(player, "player_panel(Clone)/back_button");
         Click(player, "home_panel(Clone)/setting_button");
@@ -141,6 +150,8 @@ public class ProgressTests
         Assert.Equal(0f, V.AudioModule().music_volume);
         Assert.Equal(0f, V.AudioModule().effect_volume);
         Assert.Equal(0f, V.AudioModule().currentMusic.sources.volume);
+        Assert.Contains("Stars\n  text   3/90", Click(player, "home_panel(Clone)/player_button"));
+        Click(player, "player_panel(Clone)/back_button");
         Assert.Contains("text   Off\n  text   Sound", Click(player, "home_panel(Clone)/setting_button"));
     }
 
