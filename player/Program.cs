@@ -84,9 +84,11 @@ namespace BouncePlayer
         }
 
         /// <summary>Finds a visible button by its whole path or by the end of it.</summary>
-        public GameObject FindButton(string path)
+        public GameObject FindButton(string path) { return Find<Button>(path); }
+
+        GameObject Find<T>(string path) where T : Component
         {
-            List<Button> all = Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<Button>()).Where(Visible).ToList();
+            List<T> all = Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<T>()).Where(Visible).ToList();
             int hash = path.LastIndexOf('#'), n;
             if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n))
             {
@@ -94,7 +96,7 @@ namespace BouncePlayer
                 string p = path.Substring(0, hash);
                 return all.Where(x => PathOf(x.transform) == p || PathOf(x.transform).EndsWith("/" + p)).Skip(n - 1).Select(x => x.gameObject).FirstOrDefault();
             }
-            Button b = all.FirstOrDefault(x => PathOf(x.transform) == path) ?? all.LastOrDefault(x => PathOf(x.transform).EndsWith("/" + path));
+            T b = all.FirstOrDefault(x => PathOf(x.transform) == path) ?? all.LastOrDefault(x => PathOf(x.transform).EndsWith("/" + path));
             return b == null ? null : b.gameObject;
         }
 
@@ -113,6 +115,13 @@ namespace BouncePlayer
                     bool ok = go != null && Pointer.Click(go);
                     Frames(1);
                     return ok ? "" : "refused: " + line + "\n";
+                case "type":
+                    GameObject f = Find<InputField>(w.Length > 1 ? w[1] : "");
+                    InputField field = f == null ? null : f.GetComponent<InputField>();
+                    bool typed = field != null && field.IsInteractable();
+                    if (typed) field.text = string.Join(" ", w.Skip(2));
+                    Frames(1);
+                    return typed ? "" : "refused: " + line + "\n";
                 case "down": Pointer.Down(new Vector2(num(1), num(2))); Frames(1); return "";
                 case "drag": Pointer.Drag(new Vector2(num(1), num(2))); Frames(1); return "";
                 case "up": Pointer.Up(new Vector2(num(1), num(2))); Frames(1); return "";

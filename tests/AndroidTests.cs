@@ -144,7 +144,7 @@ public class AndroidTests : IDisposable
         Assert.Equal(new[] { "Please enter a code" }, AndroidDevice.Toasts);
         Assert.Empty(AndroidDevice.RedemptionCodes);
 
-        UnityEngine.Object.FindObjectOfType<MRedemptionView>().code_inputfield.text = "GIFT2024";
+        Assert.Equal("", player.Command("type code_inputfield GIFT2024"));
         Click(player, "redemption_panel(Clone)/redemption_button");
         Assert.Equal(new[] { "GIFT2024" }, AndroidDevice.RedemptionCodes);
         Assert.Equal(coins, Archive.GameCoin);
