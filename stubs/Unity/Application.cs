@@ -38,8 +38,8 @@ namespace UnityEngine
         public static string dataPath { get { return persistentDataPath; } }
         public static string version { get { return Env("STANDIN_VERSION", "1.0.0"); } }
         public static string unityVersion { get { return "2018.4.0f1"; } }
-        public static string productName { get { return "Bounce"; } }
-        public static string identifier { get { return "com.standin.bounce"; } }
+        public static string productName { get { return ProjectSettings.Current.productName; } }
+        public static string identifier { get { return ProjectSettings.Current.identifier; } }
         public static string installerName { get { return "standin"; } }
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -59,6 +59,20 @@ namespace UnityEngine
         public static void Quit() { QuitRequested = true; Console.WriteLine("[Quit]"); }
         public static event Action<string, string, LogType> logMessageReceived;
         internal static void Log(string msg, string stack, LogType t) { if (logMessageReceived != null) logMessageReceived(msg, stack, t); }
+    }
+
+    /// <summary>The game's project settings (src/ProjectSettings.json), read once at start: the product name and id, and
+    /// the layer collision matrix (a layer's mask, in hex, of the layers it meets). Without the file every layer meets every layer.</summary>
+    class ProjectSettings
+    {
+        public string productName = "", identifier = "";
+        public Dictionary<int, string> layerCollisionMatrix = new Dictionary<int, string>();
+        static readonly string File_ = Application.FindUp("src/ProjectSettings.json");
+        internal static readonly ProjectSettings Current = File.Exists(File_) ? JsonConvert.DeserializeObject<ProjectSettings>(File.ReadAllText(File_)) : new ProjectSettings();
+
+        /// <summary>Two layers meet unless either one's mask leaves the other out.</summary>
+        internal bool Meets(int x, int y) { return Has(x, y) && Has(y, x); }
+        bool Has(int x, int y) { string m; return !layerCollisionMatrix.TryGetValue(x, out m) || (Convert.ToUInt32(m, 16) >> y & 1) != 0; }
     }
 
     public interface ILogger { bool logEnabled { get; set; } }

@@ -127,13 +127,8 @@ namespace UnityEngine
             public override int GetHashCode() { return a._id * 7919 + b._id; }
         }
 
-        // The game's layer collision matrix (its project settings): the losing area (13) meets only the fail line (10),
-        // and balls (12) pass through the floor (9), which only stops the aim line.
-        static bool Meets(int x, int y)
-        {
-            if (x == 13 || y == 13) return x == 10 || y == 10;
-            return !(x == 12 && y == 9 || x == 9 && y == 12);
-        }
+        // The game's layer collision matrix, from its project settings.
+        static bool Meets(int x, int y) { return ProjectSettings.Current.Meets(x, y); }
 
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
         {
