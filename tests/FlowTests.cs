@@ -163,9 +163,10 @@ public class FlowTests
     public void APropIsTakenFromInventoryThenPaidWithCoinsElseTheShopOpens()
     {
         GamePlayer player = TestGame.Start();
-        StartFirstLevel(player);
-        Button prop = player.FindButton(FirstProp).GetComponent<Button>();
         Archive.AddPropBtnCount(1, MPropBtnUtil.KEYOnChangeBlocks);
+        StartFirstLevel(player);
+        Assert.Contains("X 1", player.Screen()); // the owned prop's button shows, with its count
+        Button prop = player.FindButton(FirstProp).GetComponent<Button>();
         Archive.GameCoin = 100;
         Click(player, FirstProp);
         Assert.Equal(0u, Archive.GetPropBtnCount(MPropBtnUtil.KEYOnChangeBlocks));

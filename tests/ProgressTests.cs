@@ -102,10 +102,18 @@ public class ProgressTests
     public void ABallSkinUnlocksWithEnoughCoinsIsSelectedAndTheBallsChange()
     {
         GamePlayer player = TestGame.Start();
+        // A coin reward first (the market's "+500"), which the ball reward below must not show.
+        Click(player, "home_panel(Clone)/rate_market_button");
+        Click(player, "gotoMarket_panel(Clone)/rate_button");
+        Click(player, "giftTips_panel(Clone)/close_button");
         OpenSkinShop(player);
         Archive.GameCoin = 250;
         Tap(SkinCells, 1, "select_button");
         player.Idle();
+        string unlocked = player.Screen().Replace("\r", "");
+        Assert.Contains("You got a reward", unlocked);
+        Assert.DoesNotContain("+500", unlocked);
+        Assert.DoesNotContain("text   200\n", unlocked); // the unlocked skin shows no price
         Assert.Equal(50, Archive.GameCoin);
         Assert.True(Archive.IsUnlockedBall(10002));
         Assert.Equal(10002, Archive.PrecentBallKey);
