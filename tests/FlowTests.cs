@@ -163,7 +163,9 @@ public class FlowTests
     public void APropIsTakenFromInventoryThenPaidWithCoinsElseTheShopOpens()
     {
         GamePlayer player = TestGame.Start();
+        Archive.AddPropBtnCount(1, MPropBtnUtil.KEYOnChangeBlocks);
         GamingScene scene = StartFirstLevel(player);
+        Assert.Contains("X 1", player.Screen()); // the owned prop's button shows, with its count
         // The fourth prop lowers every block's number by its row's percentage (50).
         BaseBlock[] blocks = Object.FindObjectsOfType<Transform>().Where(t => t.parent != null && t.parent.name == "砖块们的爸爸")
             .Select(t => scene.blockMgr.GetEntityByTransform<BaseBlock>(t)).Where(b => b != null && !b.isDestroyed).ToArray();
@@ -174,7 +176,6 @@ public class FlowTests
         Assert.Equal(0, Archive.GameCoin);
 
         Button prop = player.FindButton(FirstProp).GetComponent<Button>();
-        Archive.AddPropBtnCount(1, MPropBtnUtil.KEYOnChangeBlocks);
         Archive.GameCoin = 100;
         Click(player, FirstProp);
         Assert.Equal(0u, Archive.GetPropBtnCount(MPropBtnUtil.KEYOnChangeBlocks));
