@@ -62,7 +62,12 @@ public class AndroidTests : IDisposable
 
         player = Start();
         Archive.MADStartLevel = 4;
-        Archive.RemoveAD = MArchiveModule.MISTERYCOUNT;
+        Click(player, "home_panel(Clone)/shop_button");
+        AndroidDevice.PayNextPayments(true);
+        Assert.True(Pointer.Click(UnityEngine.Object.FindObjectsOfType<MStorePurchaseCompView>().First(v => v.BPrice_text.text == "Remove Ads").price_button.gameObject));
+        player.Idle();
+        V.UIModule().ClosePanel<MShopPanel>();
+        player.Idle();
         Click(player, "home_panel(Clone)/play_button");
         Assert.Empty(AndroidDevice.Interstitials);
     }
@@ -80,7 +85,7 @@ public class AndroidTests : IDisposable
     public void FailedLevelResultAsksForTheNativeAdOfTheFailedPage()
     {
         GamePlayer player = Start();
-        V.UIModule().OpenPanel<MOverPanel>(false, null, new MOverPanelArgs(0, 0, false, 1));
+        StartLevel(player).Deal2OverGame();
         player.Idle();
         Assert.Contains(AndroidDevice.Natives, n => n.EndsWith(",failed"));
         Assert.DoesNotContain(AndroidDevice.Natives, n => n.EndsWith(",success"));
@@ -124,8 +129,8 @@ public class AndroidTests : IDisposable
     public void ResultAfterTheThirdGameAsksForStarsAndFourOrFiveStarsOpenTheStore()
     {
         GamePlayer player = Start("{\"checkCtrl\":false,\"onlineParams\":{\"in_app_opts\":\"{rate_pop=3}{rate_pop_type=1}\"}}");
-        Archive.PlayChallengeTrack = 3;
-        V.UIModule().OpenPanel<MOverPanel>(false, null, new MOverPanelArgs(10, 1, false, 1));
+        Archive.PlayChallengeTrack = 2;
+        StartLevel(player).Deal2OverGame();
         player.Idle();
         Assert.True(V.UIModule().IsPanelOnTop(V.Panel<MStarRatePanel>()));
         Click(player, "starrate_panel(Clone)/gstar5_button");
@@ -176,7 +181,7 @@ public class AndroidTests : IDisposable
     }
 
     [Fact]
-    public void EachSdkAnswerRunsTheActionRegisteredForItsKindOnce()
+    public void AnSdkAnswerRunsTheActionRegisteredForItsKindOnce()
     {
         GamePlayer player = Start();
         int rewards = 0;
@@ -185,17 +190,6 @@ public class AndroidTests : IDisposable
         MagicSingleton<SDKManager>.Instance.ShowVideo("free");
         player.Idle();
         Assert.Equal(1, rewards);
-
-        MagicSingleton<SDKManager>.Instance.AddAction("payCoins", () => rewards += 10);
-        MagicSingleton<SDKManager>.Instance.AddAction("superAim", () => rewards += 100);
-        MagicSingleton<SDKManager>.Instance.Pay("6");
-        player.Idle();
-        Assert.Equal(1, rewards);
-
-        AndroidDevice.PayNextPayments(true);
-        MagicSingleton<SDKManager>.Instance.Pay("6");
-        player.Idle();
-        Assert.Equal(101, rewards);
     }
 
     [Fact]

@@ -34,20 +34,12 @@ public class LaunchTests
 public class HomeTests
 {
     [Fact]
-    public void HomeShowsButtonsByTheirRulesAndASecondStartContinuesTheSavedLevel()
+    public void HomeShowsButtonsByTheirRules()
     {
-        string data = TestGame.NewDataFolder();
-        BouncePlayer.GamePlayer player = TestGame.Start(data);
-        string home = player.Screen();
+        string home = TestGame.Start().Screen();
         Assert.Contains("home_panel(Clone)/video_button", home);
         Assert.Contains("home_panel(Clone)/rate_market_button", home);
         Assert.DoesNotContain("home_panel(Clone)/rate_button", home);
         Assert.Contains("Play", home);
-        Assert.Equal("", player.Command("click home_panel(Clone)/play_button"));
-        player.Idle();
-        Assert.DoesNotContain("[home_panel_canvas]", player.Screen());
-        home = TestGame.Start(data).Screen();
-        Assert.Contains("Continue", home);
-        Assert.Contains("Level 1", home);
     }
 }

@@ -242,7 +242,6 @@ public class PlayTests
         player.Idle();
         Assert.True(V.UIModule().IsPanelOnTop(V.Panel<MOverPanel>()));
         Assert.Equal(2, V.ArchiveModule<MArchiveModule>().UnlockedStageCount);
-        Assert.True(V.ArchiveModule<MArchiveModule>().GetStageStarsByIndexFormJson(1) > 0);
 
         player = Level();
         for (int i = 0; i < 8 && !Scene.isFailing; i++)

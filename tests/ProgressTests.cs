@@ -72,7 +72,7 @@ public class ProgressTests
     }
 
     [Fact]
-    public void DailyGiftPaysTodaysCoinsOnceAndItsAdBonusGoesThroughTheRewardedVideo()
+    public void DailyGiftPaysTodaysCoinsOnceItsAdBonusGoesThroughTheRewardedVideoAndTheNextDayPaysTheNextReward()
     {
         GamePlayer player = TestGame.Start();
         Click(player, "home_panel(Clone)/daily_button");
@@ -83,6 +83,14 @@ public class ProgressTests
         Assert.Equal(40, Archive.GameCoin);
         Assert.Contains("+20", gift);
         Assert.Contains("dailyGift_panel(Clone)/video_button (disabled)", gift);
+
+        Archive.DailyLoginDate = DateTime.Now.AddDays(-1);
+        V.UIModule().ClosePanel<MDailyGiftPanel>();
+        ReopenHome(player);
+        Click(player, "home_panel(Clone)/daily_button");
+        Click(player, "dailyGift_panel(Clone)/collect_button");
+        Assert.Equal(2, Archive.DailyLoginTrack);
+        Assert.Equal(40 + 30, Archive.GameCoin);
     }
 
     [Fact]
@@ -179,24 +187,6 @@ public class ProgressTests
     }
 
     [Fact]
-    public void TheDailyGiftCanBeCollectedOncePerDayAndTheNextDayPaysTheNextReward()
-    {
-        GamePlayer player = TestGame.Start();
-        Click(player, "home_panel(Clone)/daily_button");
-        Click(player, "dailyGift_panel(Clone)/collect_button");
-        Assert.StartsWith("refused", player.Command("click dailyGift_panel(Clone)/collect_button"));
-        Assert.Equal(20, Archive.GameCoin);
-
-        Archive.DailyLoginDate = DateTime.Now.AddDays(-1);
-        V.UIModule().ClosePanel<MDailyGiftPanel>();
-        ReopenHome(player);
-        Click(player, "home_panel(Clone)/daily_button");
-        Click(player, "dailyGift_panel(Clone)/collect_button");
-        Assert.Equal(2, Archive.DailyLoginTrack);
-        Assert.Equal(20 + 30, Archive.GameCoin);
-    }
-
-    [Fact]
     public void TheFifthVideoGivesTheDailyPropAndFifteenVideosCloseTheOffer()
     {
         GamePlayer player = TestGame.Start();
@@ -249,33 +239,5 @@ public class ProgressTests
         Assert.Contains("The save could not be read", screen);
         Assert.Equal(5, ES3.Load<int>("UnlockStageCount"));
         Assert.Equal(300, ES3.Load<int>("CoinsNumber"));
-    }
-}
-
-/// <summary>A cloud archive applied from the servers stand-in: the core restarts on it and the restart check runs.</summary>
-public class CloudArchiveCheckTests : IClassFixture<ServersStandIn>
-{
-    public CloudArchiveCheckTests(ServersStandIn servers) { }
-
-    [Fact]
-    public void AfterACloudArchiveIsAppliedTheRestartCheckTakesItsCoinsOverTheDevicesOwn()
-    {
-        GamePlayer player = TestGame.Start();
-        Assert.True(V.ArchiveModule().BindAccountInfo("facebook", "cloud-100"));
-        V.ArchiveModule<MArchiveModule>().GameCoin = 100;
-        bool? uploaded = null;
-        V.ArchiveModule().UploadArchive2Cloud(ok => uploaded = ok);
-        player.Idle();
-        Assert.True(uploaded);
-
-        player = TestGame.Start();
-        V.ArchiveModule<MArchiveModule>().GameCoin = 500;
-        V.ArchiveModule().DownloadSpecifyArchive("facebook", "cloud-100", null);
-        player.Idle();
-        V.ArchiveModule().ApplyCloudArchive("facebook", "cloud-100");
-        player.Idle();
-        Assert.Equal(100, V.ArchiveModule<MArchiveModule>().GameCoin);
-        Assert.Equal(100, PlayerPrefs.GetInt("PFBPES3CoinNumber"));
-        Assert.False(V.UIModule().IsPanelWillOpened(V.Panel<MDataErrorPanel>()));
     }
 }

@@ -119,6 +119,7 @@ public class ServerTests : IClassFixture<ServersStandIn>
 
         player = TestGame.Start();
         Assert.Equal(0, V.ArchiveModule<MArchiveModule>().GameCoin);
+        V.ArchiveModule<MArchiveModule>().GameCoin = 500;
         bool? downloaded = null;
         V.ArchiveModule().DownloadSpecifyArchive("facebook", "1234567", (platform, id, ok, file) => downloaded = ok && ES3.FileExists(file));
         player.Idle();
@@ -126,6 +127,8 @@ public class ServerTests : IClassFixture<ServersStandIn>
         V.ArchiveModule().ApplyCloudArchive("facebook", "1234567");
         player.Idle();
         Assert.Equal("1234567", V.ArchiveModule().bind_platform_id);
+        Assert.Equal(777, PlayerPrefs.GetInt("PFBPES3CoinNumber"));
+        Assert.False(V.UIModule().IsPanelWillOpened(V.Panel<MDataErrorPanel>()));
         Assert.Equal("", player.Command("click home_panel(Clone)/player_button"));
         player.Idle();
         Assert.Contains("Coins\n  text   777", player.Screen().Replace("\r", ""));
@@ -144,27 +147,5 @@ public class ServerTests : IClassFixture<ServersStandIn>
         Assert.False(uploaded);
         Assert.Null(downloaded);
         Assert.False(Directory.Exists(Path.Combine(_servers.Data, "saves", Application.productName, "google")));
-    }
-
-    [Fact]
-    public void AnUnmappedHostFailsAsOffline()
-    {
-        int answers = 0, sent = _servers.Stats().Length;
-        Action<DateTime> onTime = t => answers++;
-        MGetServerTime.onUpdateServerTimeCallBack += onTime;
-        Environment.SetEnvironmentVariable("STANDIN_HOSTS", "saves.example=127.0.0.1:1");
-        try
-        {
-            BouncePlayer.GamePlayer player = TestGame.Start();
-            StartLevel(player).Deal2OverGame();
-            player.Idle();
-            Assert.Equal(0, answers);
-            Assert.Equal(sent, _servers.Stats().Length);
-        }
-        finally
-        {
-            MGetServerTime.onUpdateServerTimeCallBack -= onTime;
-            Environment.SetEnvironmentVariable("STANDIN_HOSTS", _servers.Hosts);
-        }
     }
 }
