@@ -26,10 +26,9 @@ namespace UnityEngine
 
         /// <summary>What the game asked of the SDK, for tests: every call, then the requests by kind.</summary>
         public static readonly List<string> Calls = new List<string>(), Videos = new List<string>(), Interstitials = new List<string>(),
-            Banners = new List<string>(), Natives = new List<string>(), Payments = new List<string>(), RedemptionCodes = new List<string>(),
+            Natives = new List<string>(), Payments = new List<string>(), RedemptionCodes = new List<string>(),
             Toasts = new List<string>();
         public static bool BannerShown { get; private set; }
-        public static bool NativeShown { get; private set; }
 
         static bool _pays;
         static AndroidJavaProxy _callback;
@@ -125,10 +124,10 @@ namespace UnityEngine
                     Answer("onSuccess", VideoRewarded, request);
                     return null;
                 case "showInterstitial": Interstitials.Add(request); Console.WriteLine("[Device] interstitial: " + request); return null;
-                case "showBanner": Banners.Add(request); BannerShown = true; return null;
+                case "showBanner": BannerShown = true; return null;
                 case "hideBanner": BannerShown = false; return null;
-                case "showNative": Natives.Add(request); NativeShown = true; return null;
-                case "hideNative": NativeShown = false; return null;
+                case "showNative": Natives.Add(request); return null;
+                case "hideNative": return null;
                 case "pay":
                     if (args.Length != 1) return null;
                     Payments.Add(request);

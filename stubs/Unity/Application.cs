@@ -8,12 +8,12 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum ApplicationInstallMode { Store }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -34,8 +34,6 @@ namespace UnityEngine
         {
             get { string p = Path.GetFullPath(Env("STANDIN_DATA", Path.Combine(Path.GetTempPath(), "bounce-data"))); Directory.CreateDirectory(p); return p; }
         }
-        public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-        public static string dataPath { get { return persistentDataPath; } }
         public static string version { get { return Env("STANDIN_VERSION", "1.0.0"); } }
         public static string unityVersion { get { return "2018.4.0f1"; } }
         public static string productName { get { return "Bounce"; } }
@@ -44,21 +42,16 @@ namespace UnityEngine
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isMobilePlatform { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage
         {
             get { SystemLanguage l; return Enum.TryParse(Env("STANDIN_LANGUAGE", "English"), out l) ? l : SystemLanguage.English; }
         }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
         public static readonly List<string> OpenedUrls = new List<string>();
         public static bool QuitRequested { get; private set; }
         public static void OpenURL(string url) { OpenedUrls.Add(url); Console.WriteLine("[OpenURL] " + url); }
         public static void Quit() { QuitRequested = true; Console.WriteLine("[Quit]"); }
-        public static event Action<string, string, LogType> logMessageReceived;
-        internal static void Log(string msg, string stack, LogType t) { if (logMessageReceived != null) logMessageReceived(msg, stack, t); }
     }
 
     public interface ILogger { bool logEnabled { get; set; } }
@@ -69,28 +62,16 @@ namespace UnityEngine
         /// <summary>The player turns this off to keep the screen readable; errors still print.</summary>
         public static bool Verbose = Environment.GetEnvironmentVariable("STANDIN_LOG") == "1";
         public static readonly ILogger unityLogger = new Logger();
-        public static readonly List<string> Errors = new List<string>();
         static void Write(string kind, object m, LogType t)
         {
             string s = m == null ? "Null" : m.ToString();
-            Application.Log(s, "", t);
-            if (t == LogType.Error || t == LogType.Exception) Errors.Add(s);
             if (!unityLogger.logEnabled) return;
             if (Verbose || t == LogType.Error || t == LogType.Exception) Console.Error.WriteLine("[" + kind + "] " + s);
         }
         public static void Log(object m) { Write("Log", m, LogType.Log); }
-        public static void Log(object m, Object ctx) { Log(m); }
-        public static void LogFormat(string f, params object[] a) { Log(string.Format(f, a)); }
         public static void LogWarning(object m) { Write("Warning", m, LogType.Warning); }
-        public static void LogWarning(object m, Object ctx) { LogWarning(m); }
-        public static void LogWarningFormat(string f, params object[] a) { LogWarning(string.Format(f, a)); }
         public static void LogError(object m) { Write("Error", m, LogType.Error); }
-        public static void LogError(object m, Object ctx) { LogError(m); }
-        public static void LogErrorFormat(string f, params object[] a) { LogError(string.Format(f, a)); }
         public static void LogException(Exception e) { Write("Exception", e, LogType.Exception); }
-        public static void Assert(bool c, object m = null) { if (!c) LogError("Assertion failed " + m); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default(Color), float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default(Color), float d = 0) { }
     }
 
     public static class Screen
@@ -98,62 +79,37 @@ namespace UnityEngine
         public static int width = 720;
         public static int height = 1280;
         public static float dpi { get { return 320; } }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static int sleepTimeout { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
     }
 
     public static class SystemInfo
     {
         public static string deviceModel { get { return "StandIn Phone"; } }
-        public static string deviceUniqueIdentifier { get { return "standin-device"; } }
         public static string operatingSystem { get { return "Android OS 9 / API-28 (stand-in)"; } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position, deltaPosition;
-        public TouchPhase phase;
-    }
+    public enum KeyCode { Escape = 27 }
 
     /// <summary>Input as the player console sets it: the finger is the mouse's button 0; Escape is the back key.</summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _held = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
-        static bool _mouse, _mouseDown, _mouseUp;
+        static bool _mouse, _mouseDown;
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled { get; set; }
-        public static int touchCount { get { return _mouse || _mouseUp ? 1 : 0; } }
-        public static Touch GetTouch(int i)
-        {
-            return new Touch { position = mousePosition, phase = _mouseDown ? TouchPhase.Began : _mouseUp ? TouchPhase.Ended : TouchPhase.Moved };
-        }
         public static bool GetMouseButton(int b) { return b == 0 && _mouse; }
         public static bool GetMouseButtonDown(int b) { return b == 0 && _mouseDown; }
-        public static bool GetMouseButtonUp(int b) { return b == 0 && _mouseUp; }
         public static bool GetKeyDown(KeyCode k) { return _down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return _up.Contains(k); }
-        public static bool GetKey(KeyCode k) { return _held.Contains(k); }
-        public static bool anyKeyDown { get { return _down.Count > 0 || _mouseDown; } }
 
         // Set by the player console; edge flags last one frame.
         public static void SetPointer(Vector2 p, bool pressed)
         {
             mousePosition = new Vector3(p.x, p.y, 0);
             if (pressed && !_mouse) _mouseDown = true;
-            if (!pressed && _mouse) _mouseUp = true;
             _mouse = pressed;
         }
         public static void PressKey(KeyCode k) { _down.Add(k); _held.Add(k); }
         public static void ReleaseKey(KeyCode k) { if (_held.Remove(k)) _up.Add(k); }
-        public static void EndFrame() { _down.Clear(); _up.Clear(); _mouseDown = _mouseUp = false; }
+        public static void EndFrame() { _down.Clear(); _up.Clear(); _mouseDown = false; }
     }
 
     /// <summary>PlayerPrefs kept as a JSON file in the data folder.</summary>

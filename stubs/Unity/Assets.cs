@@ -162,9 +162,6 @@ namespace UnityEngine
             return FromBytes(FileNameOf(path), File.ReadAllBytes(path));
         }
 
-        /// <summary>Builds a GameObject template (its components don't run until instantiated) from a node given as JSON.</summary>
-        public static GameObject BuildTemplate(string nodeJson) { return Build(JObject.Parse(nodeJson), null, null); }
-
         internal static AssetBundle FromBytes(string name, byte[] data)
         {
             try { return new AssetBundle(name, JObject.Parse(Encoding.UTF8.GetString(data))); }

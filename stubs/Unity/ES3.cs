@@ -22,7 +22,7 @@ public class ES3Settings
 
 public static class ES3
 {
-    public enum EncryptionType { None, AES }
+    public enum EncryptionType { None }
     public const string temporaryFileSuffix = ".tmp";
     public const string backupFileSuffix = ".bac";
 

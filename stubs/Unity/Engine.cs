@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: object registry, messages (Awake/OnEnable/Start/Update/LateUpdate/FixedUpdate/OnGUI/OnDestroy),
-// coroutines, Invoke, end-of-frame destruction and the fixed simulated clock. The player program drives it with Engine.Frame().
+// coroutines, end-of-frame destruction and the fixed simulated clock. The player program drives it with Engine.Frame().
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly HashSet<MonoBehaviour> _awoken = new HashSet<MonoBehaviour>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<float, Object>> _destroyQueue = new List<KeyValuePair<float, Object>>();
-        static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
         static float _fixedAccum;
         internal static bool BuildingAsset;
@@ -26,8 +25,6 @@ namespace UnityEngine
         public static event Action OnUpdate;
         public static event Action OnFixedStep;
         public static event Action OnEndFrame;
-
-        internal class InvokeEntry { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
         internal static void Register(GameObject go) { _objects.Add(go); }
         internal static IEnumerable<GameObject> SceneObjects() { return _objects.Where(g => !g._destroyed && !g._isAsset).ToList(); }
@@ -122,7 +119,6 @@ namespace UnityEngine
                 if (active && mb.enabled) Call(mb, "OnDisable", null);
                 if (_awoken.Contains(mb)) Call(mb, "OnDestroy", null);
                 StopCoroutines(mb, x => true);
-                CancelInvoke(mb, null);
                 _behaviours.Remove(mb); _awoken.Remove(mb); _started.Remove(mb);
             }
             if (!(c is Transform)) c.gameObject._components.Remove(c);
@@ -140,13 +136,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in _coroutines.Where(c => c.owner == owner && which(c)).ToList()) c.stopped = true;
         }
-
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            _invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { _invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return _invokes.Any(i => i.target == mb && (method == null || i.method == method)); }
 
         static List<MonoBehaviour> Live() { return _behaviours.Where(b => !b._destroyed && b.isActiveAndEnabled).ToList(); }
 
@@ -174,12 +163,6 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Live()) if (!mb._destroyed && mb.isActiveAndEnabled && _started.Contains(mb)) Call(mb, "Update", null);
 
-            foreach (InvokeEntry i in _invokes.Where(i => i.time <= Time.time).ToList())
-            {
-                if (i.repeat > 0) i.time += i.repeat; else _invokes.Remove(i);
-                if (i.target && i.target.isActiveAndEnabled) Call(i.target, i.method, null);
-            }
-
             foreach (Coroutine c in _coroutines.ToList())
                 if (!c.Waiting(false) && !c.Step()) _coroutines.Remove(c);
             _coroutines.RemoveAll(c => c.done);
@@ -189,8 +172,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) if (!mb._destroyed && _started.Contains(mb)) Call(mb, "LateUpdate", null);
             foreach (MonoBehaviour mb in Live()) if (!mb._destroyed && _started.Contains(mb)) Call(mb, "OnGUI", null);
 
-            foreach (Coroutine c in _coroutines.ToList())
-                if (c.Current is WaitForEndOfFrame && !c.Step()) _coroutines.Remove(c);
             if (OnEndFrame != null) OnEndFrame();
 
             foreach (KeyValuePair<float, Object> d in _destroyQueue.Where(d => d.Key <= Time.time).ToList())
@@ -204,13 +185,6 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -218,43 +192,20 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> p) { _p = p; }
-        public override bool keepWaiting { get { return !_p(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> p) { _p = p; }
-        public override bool keepWaiting { get { return _p(); } }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator Root;
-        internal string methodName;
         internal bool stopped, done;
-        float _resumeAt = -1;
         internal object Current;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; Root = routine; _stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; _stack.Push(routine); }
 
         internal bool Waiting(bool endOfFrame)
         {
             if (stopped || !owner || !owner.gameObject.activeInHierarchy) { done = true; return false; }
             object y = Current;
-            if (y is WaitForEndOfFrame) return true;
-            if (y is WaitForSeconds) return Time.time < _resumeAt;
             if (y is AsyncOperation) return !((AsyncOperation)y).isDone;
             if (y is Coroutine) return !((Coroutine)y).done;
             return false;
@@ -274,7 +225,6 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator) { _stack.Push((IEnumerator)y); continue; }
                 Current = y;
-                if (y is WaitForSeconds) _resumeAt = Time.time + ((WaitForSeconds)y).seconds;
                 return true;
             }
         }
@@ -282,24 +232,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float _time, _unscaled, _realtime, _timeScale = 1f;
+        static float _time, _unscaled, _timeScale = 1f;
         internal static bool _inFixed;
         public static int frameCount { get; private set; }
         public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0, value); } }
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : Engine.FrameTime * _timeScale; } }
         public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333f;
         public static float time { get { return _time; } }
-        public static float timeSinceLevelLoad { get { return _time; } }
         public static float unscaledTime { get { return _unscaled; } }
-        public static float realtimeSinceStartup { get { return _realtime; } }
-        public static float fixedTime { get { return _time; } }
         internal static void Advance(float dt)
         {
-            _time += dt * _timeScale; _unscaled += dt; _realtime += dt; frameCount++;
+            _time += dt * _timeScale; _unscaled += dt; frameCount++;
         }
     }
 }

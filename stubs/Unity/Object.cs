@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1, NotEditable = 8 }
 
     public class Object
     {
@@ -44,21 +44,7 @@ namespace UnityEngine
         internal virtual void OnDestroyNow() { _destroyed = true; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Cloner.Clone(original, parent, worldPositionStays); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            Object o = Cloner.Clone(original, parent, false);
-            Transform t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
@@ -97,8 +83,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return !_destroyed && _activeSelf && !_isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public SceneManagement.Scene scene { get { return transform.root.gameObject._scene; } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -121,8 +105,7 @@ namespace UnityEngine
                 return rt;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { req.m_Type0, req.m_Type1 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (type.Namespace == "UnityEngine.UI" && !(transform is RectTransform)) AddComponent(typeof(RectTransform));
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
@@ -133,23 +116,11 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return _components.FirstOrDefault(c => c && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return _components.FirstOrDefault(c => c && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return _components.Where(c => c && c is T).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return _components.Where(c => c && type.IsInstanceOfType(c)).ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t, bool includeInactive = false) { return transform.GetComponentInChildren(t, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
-
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in _components.ToArray())
-                if (c is MonoBehaviour) Engine.Call(c, method, value);
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (MonoBehaviour m in GetComponentsInChildren<MonoBehaviour>()) Engine.Call(m, method, value);
-        }
 
         public static GameObject Find(string path)
         {
@@ -166,9 +137,6 @@ namespace UnityEngine
                     if (go.name == path && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return Engine.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
 
         internal override void OnDestroyNow()
         {
@@ -181,23 +149,14 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-
     public class Component : Object
     {
         internal GameObject _go;
         public GameObject gameObject { get { return _go; } internal set { _go = value; } }
         public Transform transform { get { return _go == null ? null : _go.transform; } }
         public override string name { get { return _go == null ? base.name : _go.name; } set { if (_go != null) _go.name = value; } }
-        public string tag { get { return _go.tag; } set { _go.tag = value; } }
-        public bool CompareTag(string t) { return _go.tag == t; }
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return _go.GetComponent(t); }
-        public Component GetComponent(string t) { return _go.GetComponent(t); }
         public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
-        public Component[] GetComponents(Type t) { return _go.GetComponents(t); }
-        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type t, bool includeInactive = false)
         {
@@ -207,22 +166,11 @@ namespace UnityEngine
         {
             return transform.SelfAndDescendants(includeInactive).SelectMany(x => x.gameObject.GetComponents<T>()).ToArray();
         }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false)
-        {
-            return transform.SelfAndDescendants(includeInactive).SelectMany(x => x.gameObject.GetComponents(t)).ToArray();
-        }
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> l = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) l.AddRange(t.gameObject.GetComponents<T>());
-            return l.ToArray();
-        }
-        public void SendMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { _go.SendMessage(method, value, o); }
         internal virtual bool IsActiveEnabled() { return _go.activeInHierarchy; }
     }
 
@@ -245,7 +193,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -261,21 +208,8 @@ namespace UnityEngine
             MethodInfo m = Engine.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             object r = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            Coroutine c = StartCoroutine((IEnumerator)r);
-            if (c != null) c.methodName = methodName;
-            return c;
+            return StartCoroutine((IEnumerator)r);
         }
-        public void StopCoroutine(Coroutine c) { if (c != null) c.stopped = true; }
-        public void StopCoroutine(IEnumerator e) { Engine.StopCoroutines(this, c => c.Root == e); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -294,24 +228,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
     }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } public AddComponentMenu(string m, int o) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string n) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization

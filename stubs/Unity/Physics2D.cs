@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
     public enum CollisionDetectionMode2D { Discrete, Continuous }
 
     public sealed class Rigidbody2D : Component

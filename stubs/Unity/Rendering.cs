@@ -1,16 +1,16 @@
 // Stand-in for Unity's rendering, animation, audio and video modules: Camera (orthographic screen/world mapping), renderers, particles,
-// placeholder Sprite/Texture/Material/Shader, GUI, Animator/Animation (states finish after their clip's length), AudioSource
-// (records what it plays), VideoPlayer (fires loopPointReached after the clip's length on the stand-in clock).
+// placeholder Sprite/Texture/Material/Shader, GUI, Animator/Animation (states finish after their clip's length), AudioSource,
+// VideoPlayer (fires loopPointReached after the clip's length on the stand-in clock).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
+    public enum SpriteDrawMode { Simple, Tiled }
     public enum TextureFormat { ARGB32 = 5 }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public sealed class Camera : Behaviour
     {
@@ -214,18 +214,13 @@ namespace UnityEngine
     {
         AudioClip() { }
         public float length { get; private set; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
-        }
     }
 
     public sealed class AudioListener : Behaviour { }
 
-    /// <summary>Plays on the unscaled clock; every Play is recorded in <see cref="Played"/> (clip names) for tests.</summary>
+    /// <summary>Plays on the unscaled clock.</summary>
     public sealed class AudioSource : Behaviour
     {
-        public static readonly List<string> Played = new List<string>();
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
@@ -246,7 +241,6 @@ namespace UnityEngine
         public void Play()
         {
             _playing = true; _paused = false; _offset = 0; _start = Time.unscaledTime;
-            if (clip != null) Played.Add(clip.name);
         }
         public void Pause() { if (!_playing || _paused) return; _offset = Elapsed; _paused = true; }
         public void UnPause() { if (!_paused) return; _paused = false; _start = Time.unscaledTime; }
@@ -283,7 +277,6 @@ namespace UnityEngine.Video
         bool _playing, _awake;
         double _time;
 
-        public bool isPlaying { get { return _playing && isActiveAndEnabled; } }
         public void Play() { _playing = true; }
         public void Stop() { _playing = false; _time = 0; }
 

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform _parent;
@@ -57,7 +55,6 @@ namespace UnityEngine
             if (!destroying && wasActive != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !wasActive);
         }
         static float NonZero(float f) { return f == 0 ? 1 : f; }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
         public void SetSiblingIndex(int i)
         {
             if (_parent == null) return;
@@ -66,8 +63,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
         public Transform Find(string path)
         {
             Transform t = this;
@@ -79,7 +74,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
@@ -97,9 +91,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -107,17 +98,6 @@ namespace UnityEngine
             Vector3 s = lossyScale, d = rotation.inverse * (p - position);
             return new Vector3(d.x / NonZero(s.x), d.y / NonZero(s.y), d.z / NonZero(s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return rotation.inverse * d; }
-        public void Translate(Vector3 d, Space space = Space.Self) { position += space == Space.Self ? rotation * d : d; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler, Space space = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) _localRotation = _localRotation * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void LookAt(Vector3 target) { Vector3 d = target - position; if (d.sqrMagnitude > 0) rotation = Quaternion.FromToRotation(Vector3.forward, d); }
     }
 
     public sealed class RectTransform : Transform
@@ -126,8 +106,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         Rect ParentRect
         {
@@ -165,33 +143,6 @@ namespace UnityEngine
             get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
             set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect;
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size - pr.width * (anchorMax.x - anchorMin.x), sizeDelta.y);
-            else sizeDelta = new Vector2(sizeDelta.x, size - pr.height * (anchorMax.y - anchorMin.y));
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool h = edge == Edge.Left || edge == Edge.Right, far = edge == Edge.Right || edge == Edge.Top;
-            int i = h ? 0 : 1;
-            Vector2 amin = anchorMin, amax = anchorMax, sd = sizeDelta, ap = anchoredPosition;
-            amin[i] = far ? 1 : 0; amax[i] = far ? 1 : 0;
-            anchorMin = amin; anchorMax = amax;
-            sd[i] = size; sizeDelta = sd;
-            ap[i] = far ? -inset - size * (1 - pivot[i]) : inset + size * pivot[i];
-            anchoredPosition = ap;
-        }
         public void GetWorldCorners(Vector3[] corners)
         {
             Rect r = rect;
@@ -199,12 +150,6 @@ namespace UnityEngine
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
     }
 

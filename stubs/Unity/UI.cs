@@ -194,10 +194,8 @@ namespace UnityEngine.UI
         public float dynamicPixelsPerUnit = 1;
 
         public ScaleMode uiScaleMode { get { return _uiScaleMode; } set { _uiScaleMode = value; Refit(); } }
-        public ScreenMatchMode screenMatchMode { get { return _screenMatchMode; } set { _screenMatchMode = value; Refit(); } }
         public Vector2 referenceResolution { get { return _referenceResolution; } set { _referenceResolution = value; Refit(); } }
         public float matchWidthOrHeight { get { return _matchWidthOrHeight; } set { _matchWidthOrHeight = value; Refit(); } }
-        public float scaleFactor { get { return _scaleFactor; } set { _scaleFactor = Mathf.Max(0.01f, value); Refit(); } }
 
         void OnEnable() { Refit(); }
         void OnDisable() { Refit(); }

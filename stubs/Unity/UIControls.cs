@@ -43,8 +43,6 @@ namespace UnityEngine.UI
         [SerializeField] float _value;
         public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
-        public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
-        public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
         public float value { get { return _value; } set { Set(value); } }
         void Set(float v)
         {
