@@ -41,6 +41,18 @@ public class ProgressTests
         player.Idle();
     }
 
+    /// <summary>Level 1 from home to its end: every block broken and the three-star score, ended as the game ends it.</summary>
+    static void PassTheFirstLevelWithThreeStars(GamePlayer player)
+    {
+        GamingScene scene = TestGame.StartLevel(player);
+        var level = (BaseStageBlockMgr)scene.blockMgr;
+        level.HitAllBlocks(0, true);
+        player.Frames(2);
+        level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
+        scene.Deal2FinishedGame();
+        player.Idle();
+    }
+
     const string TaskRows = "task_panel_canvas/task_panel(Clone)/scroll_scrollrect/Viewport/Content";
     const string SkinCells = "shop_panel_canvas/shop_panel(Clone)/skin_scrollrect/Viewport/Content";
 
@@ -48,15 +60,7 @@ public class ProgressTests
     public void PassingALevelWithThreeStarsCountsInTheTasksAndAClaimPaysAndMovesToTheNextSubtask()
     {
         GamePlayer player = TestGame.Start();
-        Click(player, "home_panel(Clone)/play_button");
-        Click(player, "gamestart_panel(Clone)/play_button");
-        var scene = (GamingScene)V.SceneMudule().currentScene;
-        var level = (BaseStageBlockMgr)scene.blockMgr;
-        level.HitAllBlocks(0, true);
-        player.Frames(2);
-        level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
-        scene.Deal2FinishedGame();
-        player.Idle();
+        PassTheFirstLevelWithThreeStars(player);
         ReopenHome(player);
 
         string tasks = Click(player, "home_panel(Clone)/task_button");
@@ -143,13 +147,7 @@ public class ProgressTests
     {
         string data = TestGame.NewDataFolder();
         GamePlayer player = TestGame.Start(data);
-        GamingScene scene = TestGame.StartLevel(player);
-        var level = (BaseStageBlockMgr)scene.blockMgr;
-        level.HitAllBlocks(0, true);
-        player.Frames(2);
-        level.CalculateCrashedScore(level.stageRowdata.blockCount * 10, Vector3.zero);
-        scene.Deal2FinishedGame();
-        player.Idle();
+        PassTheFirstLevelWithThreeStars(player);
         Click(player, "over_panel(Clone)/back_button");
         Archive.GameCoin = 123;
         string profile = Click(player, "home_panel(Clone)/player_button");
