@@ -237,10 +237,9 @@ public class FlowTests
             string result = player.Screen();
             Assert.Contains("over_panel(Clone)/left_button", result);
             Assert.Contains("over_panel(Clone)/right_button", result);
-            // The stars the run itself shows, counted on the second run: at the panel's first open all three star images show
-            // (the prefab leaves them out, so the stand-in wires them in, active).
+            // The stars the run itself shows.
             MOverPanelView view = Object.FindObjectOfType<MOverPanelView>();
-            if (score < twoStars) Assert.Equal(1, new[] { view.star1_image, view.star2_image, view.star3_image }.Count(i => i.gameObject.activeSelf));
+            Assert.Equal(score < twoStars ? 1 : 2, new[] { view.star1_image, view.star2_image, view.star3_image }.Count(i => i.gameObject.activeSelf));
             Assert.Equal(2, Archive.GetStageStarsByIndexFormJson(1));
             Click(player, "over_panel(Clone)/left_button");
             // A level played before offers play or an extra ball for a video.
