@@ -237,7 +237,8 @@ public class FlowTests
             string result = player.Screen();
             Assert.Contains("over_panel(Clone)/left_button", result);
             Assert.Contains("over_panel(Clone)/right_button", result);
-            // The stars the run itself shows.
+            // The stars the run itself shows (each after the one before it, 0.4 s apart).
+            player.Frames(30);
             MOverPanelView view = Object.FindObjectOfType<MOverPanelView>();
             Assert.Equal(score < twoStars ? 1 : 2, new[] { view.star1_image, view.star2_image, view.star3_image }.Count(i => i.gameObject.activeSelf));
             Assert.Equal(2, Archive.GetStageStarsByIndexFormJson(1));
