@@ -84,9 +84,9 @@ namespace BouncePlayer
         }
 
         /// <summary>Finds a visible button by its whole path or by the end of it.</summary>
-        public GameObject FindButton(string path) { return Find<Button>(path); }
+        public GameObject FindButton(string path) { Button b = Find<Button>(path); return b == null ? null : b.gameObject; }
 
-        GameObject Find<T>(string path) where T : Component
+        T Find<T>(string path) where T : Component
         {
             List<T> all = Engine.RootObjects().SelectMany(g => g.GetComponentsInChildren<T>()).Where(Visible).ToList();
             int hash = path.LastIndexOf('#'), n;
@@ -94,10 +94,9 @@ namespace BouncePlayer
             {
                 // PATH#N: the Nth of the buttons that share the path, in screen order.
                 string p = path.Substring(0, hash);
-                return all.Where(x => PathOf(x.transform) == p || PathOf(x.transform).EndsWith("/" + p)).Skip(n - 1).Select(x => x.gameObject).FirstOrDefault();
+                return all.Where(x => PathOf(x.transform) == p || PathOf(x.transform).EndsWith("/" + p)).Skip(n - 1).FirstOrDefault();
             }
-            T b = all.FirstOrDefault(x => PathOf(x.transform) == path) ?? all.LastOrDefault(x => PathOf(x.transform).EndsWith("/" + path));
-            return b == null ? null : b.gameObject;
+            return all.FirstOrDefault(x => PathOf(x.transform) == path) ?? all.LastOrDefault(x => PathOf(x.transform).EndsWith("/" + path));
         }
 
         public string Command(string line)
@@ -116,8 +115,7 @@ namespace BouncePlayer
                     Frames(1);
                     return ok ? "" : "refused: " + line + "\n";
                 case "type":
-                    GameObject f = Find<InputField>(w.Length > 1 ? w[1] : "");
-                    InputField field = f == null ? null : f.GetComponent<InputField>();
+                    InputField field = Find<InputField>(w.Length > 1 ? w[1] : "");
                     bool typed = field != null && field.IsInteractable();
                     if (typed) field.text = string.Join(" ", w.Skip(2));
                     Frames(1);

@@ -60,12 +60,19 @@ namespace UnityEngine
     {
         public string productName = "", identifier = "";
         public Dictionary<int, string> layerCollisionMatrix = new Dictionary<int, string>();
-        static readonly string File_ = Application.FindUp("src/ProjectSettings.json");
-        internal static readonly ProjectSettings Current = File.Exists(File_) ? JsonConvert.DeserializeObject<ProjectSettings>(File.ReadAllText(File_)) : new ProjectSettings();
+        Dictionary<int, uint> _masks;
+        internal static readonly ProjectSettings Current = Load(Application.FindUp("src/ProjectSettings.json"));
+
+        static ProjectSettings Load(string file)
+        {
+            ProjectSettings s = File.Exists(file) ? JsonConvert.DeserializeObject<ProjectSettings>(File.ReadAllText(file)) : new ProjectSettings();
+            s._masks = s.layerCollisionMatrix.ToDictionary(p => p.Key, p => Convert.ToUInt32(p.Value, 16));
+            return s;
+        }
 
         /// <summary>Two layers meet unless either one's mask leaves the other out.</summary>
         internal bool Meets(int x, int y) { return Has(x, y) && Has(y, x); }
-        bool Has(int x, int y) { string m; return !layerCollisionMatrix.TryGetValue(x, out m) || (Convert.ToUInt32(m, 16) >> y & 1) != 0; }
+        bool Has(int x, int y) { uint m; return !_masks.TryGetValue(x, out m) || (m >> y & 1) != 0; }
     }
 
     public interface ILogger { bool logEnabled { get; set; } }
