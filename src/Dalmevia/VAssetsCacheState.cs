@@ -248,6 +248,7 @@ namespace Dalmevia
             PlayerPrefs.SetInt(EPlayerPrefs.Pre_manifest_version_code.ToString(), (int)_pre_manifest_version_code);
 
             _currentCheckStateDes = "正在读取Mainfest……";
+            _project2MainfestDict.Clear();
             _currentCheckTotalProgress = 0;
             _currentCheckLoadedProgress = 0;
             _currentCheckInLoadingProgress = 0;
