@@ -72,9 +72,10 @@ namespace Dalmevia
 
         private void OnGameObjectLoadComplete(string shortPath, GameObject instance, params object[] args)
         {
-            // A result for a path that is no longer current, or that arrives after destroy, is
-            // handed back to the pool instead of being attached.
-            if (!isDestroyed && shortPath == _asyncBundlePath)
+            // A result for a path that is no longer current, that arrives after destroy, or that
+            // arrives while an instance is already attached, is handed back to the pool instead
+            // of being attached.
+            if (!isDestroyed && shortPath == _asyncBundlePath && _asyncGameObject == null)
             {
                 _asyncGameObject = instance;
                 if (_asyncGameObject != null)
