@@ -106,6 +106,7 @@ namespace Dalmevia
                     _config.loopCount = Mathf.Clamp(_config.loopCount, 1, 9999);
                     _sources.loop = _config.loopCount > 1;
 
+                    _playWhenLoaded = true;
                     V.Pool<VAudioPool>().GetAsset(_config.path, OnClipLoadComplete);
 
                     _state = EAudioState.Loading;
@@ -173,7 +174,7 @@ namespace Dalmevia
         public void Play(bool rePlay = false)
         {
             //没有资源那就没必要播放
-            if (_sources.clip == null)
+            if (_sources.clip == null && _state != EAudioState.Loading)
             {
                 return;
             }
@@ -437,6 +438,11 @@ namespace Dalmevia
         {
             if (!isDestroyed)
             {
+                if (_sources.clip != null)
+                {
+                    V.Pool<VAudioPool>().RetrieveAsset(_sources.clip);
+                    _sources.clip = null;
+                }
                 GameObject.Destroy(_sources);
                 base.DoDestroy();
             }
