@@ -214,7 +214,7 @@ namespace Dalmevia
 
         public void Pause(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Pause();
             }
@@ -254,7 +254,7 @@ namespace Dalmevia
 
         public void Resume(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Resume();
             }
@@ -295,7 +295,7 @@ namespace Dalmevia
 
         public void Stop(int configID, bool except = false)
         {
-            if (_currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
+            if (!except && _currentMusic != null && _currentMusic.config != null && _currentMusic.config.key == configID)
             {
                 _currentMusic.Stop();
             }
