@@ -47,8 +47,9 @@ namespace Dalmevia
                 _currentStateInfo = vbasePanelMachine.basePanel.animator.GetCurrentAnimatorStateInfo(0);
 
                 // Waits for the "opening" state on layer 0 to reach normalizedTime 1.0; if that
-                // state is missing, the panel stays in opening.
-                if (_currentStateInfo.IsName(triggerParams) && _currentStateInfo.normalizedTime >= 1.0f)
+                // state is missing, the panel goes straight to opened.
+                if (!vbasePanelMachine.basePanel.animator.HasState(0, Animator.StringToHash(triggerParams)) ||
+                    (_currentStateInfo.IsName(triggerParams) && _currentStateInfo.normalizedTime >= 1.0f))
                 {
                     machine.Enter<VBasePanelOpenedState>(null);
                 }
