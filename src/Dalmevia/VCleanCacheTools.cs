@@ -42,9 +42,9 @@ namespace Dalmevia
         {
             if (_label != null)
             {
-                // spaceOccupied is in bytes, yet it is divided by 8 as well as 1024 twice, so the
-                // figure shown is one eighth of the megabytes used.
-                _label.text = "当前缓存:" + Mathf.RoundToInt(Caching.defaultCache.spaceOccupied / 8f / 1024f / 1024f) + "Mb";
+                // spaceOccupied is in bytes, so it is divided by 1024 twice to give the
+                // megabytes used.
+                _label.text = "当前缓存:" + Mathf.RoundToInt(Caching.defaultCache.spaceOccupied / 1024f / 1024f) + "Mb";
             }
         }
 
