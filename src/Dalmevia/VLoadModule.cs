@@ -294,12 +294,7 @@ namespace Dalmevia
 					{
 						case EBundleLoaderPhase.READY:
                             updateLoader.www = UnityWebRequest.GetAssetBundle(updateLoader.urlFullPath, updateLoader.bundleInfo.hash128, 0);
-                            if (updateLoader.urlFullPath.Contains("http"))
-                            {
-                                // Remote downloads time out after 3 seconds; local loads have no
-                                // timeout.
-                                updateLoader.www.timeout = 3;
-                            }
+                            updateLoader.progress = 0f;
                             updateLoader.www.SendWebRequest();
 
                             updateLoader.downloadStartTime = UnityEngine.Time.time;
@@ -308,7 +303,20 @@ namespace Dalmevia
 							break;
 						case EBundleLoaderPhase.LOADING:
 							// Download fills 0 to 0.9 of progress; 1 is set only on completion.
-							updateLoader.progress = Mathf.Clamp01(updateLoader.www.downloadProgress) * 0.9f;
+							float newProgress = Mathf.Clamp01(updateLoader.www.downloadProgress) * 0.9f;
+							if (newProgress > updateLoader.progress)
+							{
+								updateLoader.downloadStartTime = UnityEngine.Time.time;
+							}
+							updateLoader.progress = newProgress;
+
+							// Remote downloads are aborted after 3 seconds with no progress; local
+							// loads have no timeout.
+							if (!updateLoader.www.isDone && updateLoader.urlFullPath.Contains("http")
+								&& UnityEngine.Time.time - updateLoader.downloadStartTime > 3f)
+							{
+								updateLoader.www.Abort();
+							}
 
 							if (updateLoader.www.isDone)
 							{
