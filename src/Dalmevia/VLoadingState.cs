@@ -118,7 +118,7 @@ namespace Dalmevia
         }
         public override bool DoLeave(VState nextState)
         {
-            if (null != _loadingStateArgs && _loadingStateArgs.loader.progress != 1)
+            if (null != _loadingStateArgs && _phase != EStatePhase.Complete && _loadingStateArgs.loader.progress != 1)
             {
                 return false;
             }
