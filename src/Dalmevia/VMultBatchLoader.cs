@@ -130,7 +130,7 @@ namespace Dalmevia
                             }
                             _progress += _allBatchLoader[i].progress;
                         }
-                        if (_progress >= 1.0f)
+                        if (_progress >= 1.0f || _currentBatch == null)
                         {
                             // Holds at 0.99 for one frame, so progress reads 1 only after
                             // LoadComplete has run.
