@@ -119,9 +119,15 @@ namespace Dalmevia
                 // checked again next frame.
                 if (_path2AssetDict.ContainsKey(interim))
                 {
-                    for (int i = 0, iMax = _path2GetInstanceCallBack[interim].Count; i < iMax; i++)
+                    List<Action<string, GameObject, object[]>> callBackList = _path2GetInstanceCallBack[interim];
+                    List<object[]> callBackParamsList = _path2GetInstanceCallBackParams[interim];
+                    // Entries are taken out before the callbacks run, so requests made from a
+                    // callback are queued afresh and handled next frame.
+                    _path2GetInstanceCallBack.Remove(interim);
+                    _path2GetInstanceCallBackParams.Remove(interim);
+                    for (int i = 0, iMax = callBackList.Count; i < iMax; i++)
                     {
-                        tempGetInstanceCallBack = _path2GetInstanceCallBack[interim][i];
+                        tempGetInstanceCallBack = callBackList[i];
                         if (_path2IdleGameObjectListDict[interim].Count != 0)
                         {
                             // The oldest idle instance is reused first and detached from the
@@ -140,10 +146,8 @@ namespace Dalmevia
                         _path2UsingGameObjectListDict[interim].Add(tempGameObject);
                         // The instance is already recorded as in use before the callback runs, so
                         // the callback can return it to the pool right away.
-                        tempGetInstanceCallBack(interim, tempGameObject, _path2GetInstanceCallBackParams[interim][i]);
+                        tempGetInstanceCallBack(interim, tempGameObject, callBackParamsList[i]);
                     }
-                    _path2GetInstanceCallBack.Remove(interim);
-                    _path2GetInstanceCallBackParams.Remove(interim);
                 }
             }
 
