@@ -85,7 +85,7 @@ namespace Dalmevia
 
                 if (_path2AssetDict.ContainsKey(interim))
                 {
-                    for (int i = 0, iMax = _path2LoadAssetCallBack[interim].Count; i < iMax; i++)
+                    for (int i = 0, iMax = _path2LoadAssetCallBack[interim].Count; i < iMax && _path2LoadAssetCallBack.ContainsKey(interim); i++)
                     {
                         if (_path2LoadAssetCallBack[interim][i] != null)
                         {
