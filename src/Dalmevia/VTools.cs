@@ -254,10 +254,10 @@ namespace Dalmevia
 			}
 			else if ( path.Contains( "./" ) )
 			{
-				// For "./a/b" the leading segment "." stays the root; Replace removes every
-				// occurrence of "./", not just the first.
+				// For "./a/b" the leading segment "." stays the root; only that first segment
+				// is cut from the front of the path.
 				current = path.Split( '/' )[0] + "/";
-				folders = path.Replace( current , string.Empty ).Split( '/' );
+				folders = path.Substring( current.Length ).Split( '/' );
 			}
 			else if ( path.StartsWith( "/" ) )
 			{
