@@ -409,8 +409,14 @@ public class GamingScene : GameScene
 
 	protected virtual void Deal2ClearAllMsg(bool clearPrefs = true, bool showEffect = false)
 	{
-		_blockMgr.Deal2ClearAllMsg(clearPrefs, showEffect);
-		_ballMgr.Deal2ClearAllMsg();
+		if (_blockMgr != null)
+		{
+			_blockMgr.Deal2ClearAllMsg(clearPrefs, showEffect);
+		}
+		if (_ballMgr != null)
+		{
+			_ballMgr.Deal2ClearAllMsg();
+		}
 	}
 
 	public void Deal2RecycleAllBalls()
