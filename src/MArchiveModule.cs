@@ -1486,7 +1486,7 @@ public class MArchiveModule : Dalmevia.VArchiveModule
 
     /// <summary>
     /// The date is stored as a culture-formatted string. If parsing fails, the value falls back to
-    /// UTC now and is saved back as a DateTime. With no key, yesterday is returned, so the first
+    /// UTC now and is saved back as such a string. With no key, yesterday is returned, so the first
     /// check passes.
     /// </summary>
     public DateTime DailyLoginDate
@@ -1507,7 +1507,7 @@ public class MArchiveModule : Dalmevia.VArchiveModule
                 {
                     Debug.LogError(e.Message);
                     dateTime = DateTime.UtcNow;
-                    SaveData<DateTime>(dateTime, MTag.DailyLoginDate);
+                    SaveData<string>(dateTime.ToString(), MTag.DailyLoginDate);
                 }
             }
             return dateTime;
