@@ -218,7 +218,7 @@ public class MDataAssetModule :VModule
             // The array must have an even length, or minIndex + 1 can go out of range.
             int minIndex = GetMinIndexInArray(repeatTime);
             repeatTime[minIndex] = failIndex + 10000;
-            repeatTime[minIndex + 1]++;
+            repeatTime[minIndex + 1] = 1;
             Debug.Log("当前关卡并没有失败的记录,增加失败记录");
         }
         else
