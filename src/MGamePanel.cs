@@ -157,8 +157,11 @@ public class MGamePanel : MPanel
     public override void Opened()
     {
         base.Opened();
-        // Opened relies on Open having found a GamingScene. In the fallback branch of Open,
-        // _gamingScene is null here.
+        // In the fallback branch of Open, _gamingScene is null and there is nothing to show.
+        if (_gamingScene == null)
+        {
+            return;
+        }
         BaseStageBlockMgr blockMgr = _gamingScene.blockMgr as BaseStageBlockMgr;
         MArchiveModule archiveModule = V.ArchiveModule<MArchiveModule>();
 
@@ -215,7 +218,10 @@ public class MGamePanel : MPanel
 
         MV.timeprop_text.rectTransform.anchoredPosition = new Vector2(700,-10);
         MV.timeprop_text.gameObject.SetActive(false);
-        Deal2RemoveGamingAction();
+        if (_gamingScene != null)
+        {
+            Deal2RemoveGamingAction();
+        }
 
         // Restores normal speed so a speed-up left on during the level does not carry over to
         // other screens.
