@@ -153,6 +153,12 @@ public class MGetServerTime : MagicSingleton<MGetServerTime>
                     }
                 }
             }
+
+            if (callBack != null)
+            {
+                callBack(_preServerDateTime != System.DateTime.MinValue ? _preServerDateTime : System.DateTime.Now);
+                callBack = null;
+            }
         }
 
     }
