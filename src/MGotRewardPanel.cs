@@ -9,7 +9,7 @@ using Dalmevia;
 public class MGotRewardPanel : VPanel {
     private const float MinDelay = 1f;
 
-    private VTimer _delayTimer;
+    private VTimer _delayTimer = new VTimer(MinDelay);
     private List<MGotRewardComp> _compList = new List<MGotRewardComp>();
     private Queue<GotReardMSG> _waiting2ShowQueue = new Queue<GotReardMSG>();
 
