@@ -28,6 +28,7 @@ public class MItemPurchaseComp : VPoolUIComponent, IEndlessScrollComp<ProductRow
 
     public override void DoDestroy()
     {
+        MM.MTimeModule().onFreeVideoState -= UpdateVideoState;
         if (!recttransform.gameObject.activeSelf)
         {
             recttransform.gameObject.SetActive(true);
@@ -122,6 +123,9 @@ public class MItemPurchaseComp : VPoolUIComponent, IEndlessScrollComp<ProductRow
                 MV.icon_image.SetNativeSize();
                 MV.itemprice_text.gameObject.SetActive(true);
                 MV.BPrice_text.text = VTools.GetLanguageText(_data.nameInShop);
+                break;
+            case 999:
+                MV.price_button.onClick.AddListener(OnClickVideoAD);
                 break;
             default:
                 break;
