@@ -148,6 +148,7 @@ public class MItemShopComponent : VPoolUIComponent, IEndlessScrollComp<BallRowDa
     public void RefleshMessageSelf()
     {
         _key = _ballRowData.key;
+        _price = _ballRowData.price;
         string str = _ballRowData.resPath.Replace("bundle_resources/assets/vmodels/balls/ball_", string.Empty).Replace(".prefab", string.Empty);
         Sprite sp = V.Pool<VAtlasPool>().GetSprite(EAtlasType.Ball_Atlas.ToString(), str);
         MV.ball_image.sprite = sp;
