@@ -91,8 +91,7 @@ public class MShopPanel : MPanel
 
         arcM.onUpdateCoinText += OnUpdateCoins;
 
-        // Only onUpdateCoinText is removed in DoDestroy, so this handler stays attached to the
-        // archive module after the panel is destroyed.
+        // Both handlers are removed from the archive module in DoDestroy.
         arcM.onUpdateMADVideoCount += UpdateRewardUIState;
     }
 
@@ -172,6 +171,7 @@ public class MShopPanel : MPanel
         MArchiveModule arcM = V.ArchiveModule<MArchiveModule>();
 
         arcM.onUpdateCoinText -= OnUpdateCoins;
+        arcM.onUpdateMADVideoCount -= UpdateRewardUIState;
 
         if (_ballsEndlessScrollV != null)
         {
