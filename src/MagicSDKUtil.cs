@@ -205,7 +205,7 @@ public static class MagicSDKUtil
         double adInterstitialNumber = 0;
 
         //double类型转换
-        adInterstitialNumber = System.Convert.ToDouble(adInterstitial);
+        adInterstitialNumber = System.Convert.ToDouble(adInterstitial, System.Globalization.CultureInfo.InvariantCulture);
 
         Debug.Log("AD_INTERSTITIAL number = " + adInterstitialNumber);
 
@@ -267,7 +267,7 @@ public static class MagicSDKUtil
         double adInterstitialNumber = 0;
 
         //double类型转换
-        adInterstitialNumber = System.Convert.ToDouble(adInterstitial);
+        adInterstitialNumber = System.Convert.ToDouble(adInterstitial, System.Globalization.CultureInfo.InvariantCulture);
 
         Debug.Log(paramsKey + " number = " + adInterstitialNumber);
 
@@ -461,7 +461,7 @@ public static class MagicSDKUtil
         double adInterstitialNumber = 0;
 
         //double类型转换
-        adInterstitialNumber = System.Convert.ToDouble(adInterstitial);
+        adInterstitialNumber = System.Convert.ToDouble(adInterstitial, System.Globalization.CultureInfo.InvariantCulture);
 
         if (adInterstitialNumber != 0)
         {
