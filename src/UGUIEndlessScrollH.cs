@@ -315,11 +315,15 @@ public class UGUIEndlessScrollH<T, M> : IEndlessScroll where T : VPoolUIComponen
                 }
             }
 
-            // Fills the window right to left. It stops at the first out-of-range column, which
-            // with a low index is column 0 or below.
+            // Fills the window right to left. Columns past the last one are skipped, and it stops
+            // at column 0.
             for (int column = expectMaxIndex; column >= expectMinIndex; column--)
             {
-                if (column <= 0 || column > _itemAllColumnCount)//超过上限或下限
+                if (column > _itemAllColumnCount)//超过上限
+                {
+                    continue;
+                }
+                if (column <= 0)//超过下限
                 {
                     return;
                 }
@@ -375,13 +379,15 @@ public class UGUIEndlessScrollH<T, M> : IEndlessScroll where T : VPoolUIComponen
         if (leftColumn < _showColumnCount / 2)
         {
             _content.anchoredPosition = Vector2.zero;
+            leftColumn = 0;
         }
         else
         {
             _content.anchoredPosition = new Vector2(-(leftColumn - 2) * _itemSize.x, 0);
         }
         // Rebuilds immediately rather than waiting for onValueChanged.
-        OnItemListChange(leftColumn);
+        if (_dictToShowingItem.Count < _itemAllColumnCount)
+            OnItemListChange(leftColumn);
     }
 
     public void RefleshAllShowingItemsState()
