@@ -165,20 +165,20 @@ public class UGUIEndlessScrollReverseH<T, M> : IEndlessScroll where T : VPoolUIC
     {
         if (_sortType)  //正序排序   先从上到下  再从左到右
         {
-            // Columns step by the cell height, not its width, and start at the content width; rows
+            // Columns step by the cell width and start at the content width; rows
             // are centred vertically around 0.
-            return new Vector2(-(columnIndex - 1) * _itemSize.y + _content.rect.size.x, (rowIndex - (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
+            return new Vector2(-(columnIndex - 1) * _itemSize.x + _content.rect.size.x, (rowIndex - (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
         }
         else                //逆序排序    先从上到下  再从右到左
         {
             // With _sortType false, even columns reverse their row order, giving a snake layout.
             if (columnIndex % 2 == 0)
             {
-                return new Vector2(-(columnIndex - 1) * _itemSize.y + _content.rect.size.x, (-rowIndex + (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
+                return new Vector2(-(columnIndex - 1) * _itemSize.x + _content.rect.size.x, (-rowIndex + (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
             }
             else
             {
-                return new Vector2(-(columnIndex - 1) * _itemSize.y + _content.rect.size.x, (rowIndex - (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
+                return new Vector2(-(columnIndex - 1) * _itemSize.x + _content.rect.size.x, (rowIndex - (_rowMax - 1) * 1.0f / 2) * _itemSize.y);
             }
         }
 
@@ -302,7 +302,7 @@ public class UGUIEndlessScrollReverseH<T, M> : IEndlessScroll where T : VPoolUIC
                 //超出范围的 不添加
                 if (i <= 0 || i > _itemAllColumnCount)
                 {
-                    return;
+                    continue;
                 }
                 if (!_dictToShowingItem.ContainsKey(i))
                 {
@@ -340,7 +340,7 @@ public class UGUIEndlessScrollReverseH<T, M> : IEndlessScroll where T : VPoolUIC
     {
        
         _scrollRect.velocity = Vector2.zero;
-        _content.anchoredPosition = Vector2.zero;
+        _content.anchoredPosition = new Vector2(-_content.sizeDelta.x + _viewLength, 0);
     }
 
     /// <summary>
@@ -352,8 +352,8 @@ public class UGUIEndlessScrollReverseH<T, M> : IEndlessScroll where T : VPoolUIC
         int column = index / _rowMax;
         //中间数值 //不需要查看行 // 类似立即刷新一下
         int middleColumn = Mathf.FloorToInt(_showColumnCount / 2);
-        // The offset uses the cell height per column, the same step GetPositionByIndex uses.
-        _content.anchoredPosition = new Vector2(-_content.rect.size.x + (column + _showColumnCount) * _itemSize.y - _itemPadding.right, 0);
+        // The offset uses the cell width per column, the same step GetPositionByIndex uses.
+        _content.anchoredPosition = new Vector2(-_content.rect.size.x + (column + _showColumnCount) * _itemSize.x - _itemPadding.right, 0);
         _scrollRect.velocity = Vector2.zero;
         OnItemListChange(column + middleColumn);
     }
