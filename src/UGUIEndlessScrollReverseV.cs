@@ -303,7 +303,7 @@ public class UGUIEndlessScrollReverseV<T, M>:IEndlessScroll where T : VPoolUICom
                 //超出范围的 不添加
                 if (i <= 0 || i > _itemAllRowCount)
                 {
-                    return;
+                    continue;
                 }
                 if (!_dictToShowingItem.ContainsKey(i))
                 {
@@ -341,7 +341,7 @@ public class UGUIEndlessScrollReverseV<T, M>:IEndlessScroll where T : VPoolUICom
         _scrollRect.velocity = Vector2.zero;
         // Only position and velocity are reset; the shown rows are rebuilt on the next scroll
         // callback when the listener is active.
-        _content.anchoredPosition = Vector2.zero;
+        _content.anchoredPosition = new Vector2(0, _content.sizeDelta.y - _viewLength);
     }
 
     /// <summary>
