@@ -325,11 +325,15 @@ public class UGUIEndlessScrollV<T,M> : IEndlessScroll where T : VPoolUIComponent
                 }
             }
 
-            // Fills rows from the bottom of the window upward. It stops at the first out-of-range
-            // row, which with a low index is row 0 or below.
+            // Fills rows from the bottom of the window upward. Rows past the last one are skipped,
+            // and it stops at row 0.
             for (int row = expectMaxIndex; row >= expectMinIndex; row--)
             {
-                if (row <= 0 || row > _itemAllRowCount)//超过上限或下限
+                if (row > _itemAllRowCount)//超过上限
+                {
+                    continue;
+                }
+                if (row <= 0)//超过下限
                 {
                     return;
                 }
@@ -385,14 +389,16 @@ public class UGUIEndlessScrollV<T,M> : IEndlessScroll where T : VPoolUIComponent
         if (leftRow < _showRowCount / 2)
         {
             _content.anchoredPosition = Vector2.zero;
+            leftRow = 0;
         }
         else
         {
             _content.anchoredPosition = new Vector2(0, (leftRow - 2) * _itemSize.y);
         }
         // Rebuilds directly because setting anchoredPosition may not raise onValueChanged before
-        // the next frame. In non-endless mode this call can still hide rows above the target.
-        OnItemListChange(leftRow);
+        // the next frame. Only lists that recycle rows are rebuilt.
+        if (_dictToShowingItem.Count < _itemAllRowCount)
+            OnItemListChange(leftRow);
     }
 
     public void RefleshAllShowingItemsState()
