@@ -177,9 +177,9 @@ public class UISliderViewController<T,M> where T: Dalmevia.VUIComponent, ISlider
                 // the content never passed half an item.
                 if (time < 0.2f)
                 {
-                    // Any flick below +20 pixels, including almost no movement at all, pages left;
-                    // only flicks above +20 page right.
-                    if ((_currentDragPosition - _beginDragPosition).x < 20)
+                    // A flick below -20 pixels pages left and one above +20 pages right; almost no
+                    // movement turns no page.
+                    if ((_currentDragPosition - _beginDragPosition).x < -20)
                     {
                         MoveItemVectorLeft();
                         _isHasMoveState = true;
@@ -311,8 +311,8 @@ public class UISliderViewController<T,M> where T: Dalmevia.VUIComponent, ISlider
         }
         if (!_isDraging)
         {
-            // This compares the 1-based argument with the 0-based current index.
-            if (PreItemIndex != index)
+            // The 1-based argument is converted to 0-based before comparing with the current index.
+            if (PreItemIndex != (int)index - 1)
             {
                 PreItemIndex = (int)index - 1;
                 _sliderIndex = PreItemIndex;

@@ -74,6 +74,18 @@ public class FlowTests
         string stages = player.Screen();
         Assert.Contains("1/30", stages);
         Assert.Contains(FirstStageRow + " (disabled)", stages); // the later rows, locked, share the first row's path
+        // A short quick drag turns no page; reopened after a page turn, the list is back on the current page.
+        RectTransform pages = (RectTransform)VEntry.instance.transform.Find("stage_panel_canvas/stage_panel(Clone)/slider_recttransform");
+        float current = pages.anchoredPosition.x;
+        foreach (string step in new[] { "down 360 100", "drag 380 100", "up 380 100" }) player.Command(step);
+        player.Idle();
+        Assert.Equal(current, pages.anchoredPosition.x);
+        Click(player, "stage_panel(Clone)/right_button");
+        Assert.NotEqual(current, pages.anchoredPosition.x);
+        Click(player, "stage_panel(Clone)/back_button");
+        Click(player, "home_panel(Clone)/stage_button");
+        player.Idle();
+        Assert.Equal(current, pages.anchoredPosition.x);
         Click(player, FirstStageRow);
         Assert.Contains("0 / 9", player.Screen());
         Click(player, "item_chall_comp(Clone)/play_button"); // the end of the path picks the last item, level 3
