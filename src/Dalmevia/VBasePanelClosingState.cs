@@ -47,9 +47,10 @@ namespace Dalmevia
                 _currentStateInfo = vbasePanelMachine.basePanel.animator.GetCurrentAnimatorStateInfo(0);
 
                 // Leaves only once the base layer is in the "closing" state and has played it at
-                // least once (normalizedTime 1.0 or more); if that state is missing, the panel
-                // stays in closing.
-                if (_currentStateInfo.IsName(triggerParams) && _currentStateInfo.normalizedTime >= 1.0f)
+                // least once (normalizedTime 1.0 or more); if that state is missing, the panel goes
+                // straight to closed.
+                if (!vbasePanelMachine.basePanel.animator.HasState(0, Animator.StringToHash(triggerParams)) ||
+                    (_currentStateInfo.IsName(triggerParams) && _currentStateInfo.normalizedTime >= 1.0f))
                 {
                     machine.Enter<VBasePanelClosedState>(null);
                 }
