@@ -40,7 +40,7 @@ public class GamingScene : GameScene
 	{
 		if (isBeginShoot)
 		{
-			Debug.Log((object)"OnShootBall");
+			Debug.Log("OnShootBall");
 			_blockMgr.CalculateCrashedScore(0, Vector3.zero, true);
 		}
 	}
@@ -96,20 +96,19 @@ public class GamingScene : GameScene
 	/// </summary>
 	private float CalculateUIOffset()
 	{
-		float num = 0f;
+		float offset = 0f;
 		Vector2 sizeDelta = V.UIModule().GetPanel<MFirstLoadingPanel>().canvas.GetComponent<RectTransform>().sizeDelta;
-		Vector2 vector = new Vector2(sizeDelta.x, UI_Rect.y * (sizeDelta.y / (float)Screen.height));
-		Vector2 vector2 = new Vector2(vector.x, (sizeDelta.y - vector.y) / 2f);
-		Vector2 vector3 = new Vector2(vector.x, (sizeDelta.y - vector.y) / 2f);
-		if (vector3.y < 240f && vector2.y > 150f)
+		Vector2 uiSize = new Vector2(sizeDelta.x, UI_Rect.y * (sizeDelta.y / Screen.height));
+		Vector2 topMargin = new Vector2(uiSize.x, (sizeDelta.y - uiSize.y) / 2f);
+		Vector2 bottomMargin = new Vector2(uiSize.x, (sizeDelta.y - uiSize.y) / 2f);
+		if (bottomMargin.y < 240f && topMargin.y > 150f)
 		{
-			float num2 = 240f - vector3.y;
-			float num3 = vector2.y - 150f;
-			float num4 = (!(num3 < num2)) ? num2 : num3;
-			num = num4 / (gamingCamera.pixel2WorldUnit * (sizeDelta.y / (float)Screen.height));
-			Debug.Log((object)("补偿偏差值为 ： " + num));
+			float below240 = 240f - bottomMargin.y;
+			float above150 = topMargin.y - 150f;
+			offset = (above150 < below240 ? above150 : below240) / (gamingCamera.pixel2WorldUnit * (sizeDelta.y / Screen.height));
+			Debug.Log("补偿偏差值为 ： " + offset);
 		}
-		return num;
+		return offset;
 	}
 
 	public override bool Enter(VSceneLoader loader, params object[] args_)
@@ -207,26 +206,26 @@ public class GamingScene : GameScene
 
 	public bool isFailing => _isFailing;
 
-	public void EntityContactFailLine(Collider2D obj)
+	public void EntityContactFailLine(Collider2D collider)
 	{
-		// Balls on layers 12 or 13 that touch the fail line are dropped. A layer 11 contact starts
-		// the fail check only once, until _isFailing is reset.
-		if (obj.gameObject.layer == 12 || obj.gameObject.layer == 13)
+		// Balls (flying or not) that touch the fail line are dropped. A block contact starts the
+		// fail check only once, until _isFailing is reset.
+		if (collider.gameObject.layer == (int)GameLayer.ball || collider.gameObject.layer == (int)GameLayer.losingarea)
 		{
-			_ballMgr.DownBall(_ballMgr.GetEntityByGameObjectID<Ball>(obj.gameObject.GetInstanceID()));
+			_ballMgr.DownBall(_ballMgr.GetEntityByGameObjectID<Ball>(collider.gameObject.GetInstanceID()));
 		}
-		if (obj.gameObject.layer == 11 && !_isFailing)
+		if (collider.gameObject.layer == (int)GameLayer.block && !_isFailing)
 		{
 			_isFailing = true;
-			FailedCheck(obj.gameObject.transform);
+			FailedCheck(collider.gameObject.transform);
 		}
 	}
 
-	public void EntityContactReboundLine(Collision2D obj)
+	public void EntityContactReboundLine(Collision2D collision)
 	{
-		if (obj.gameObject.layer == 15)
+		if (collision.gameObject.layer == 15)
 		{
-			_ballMgr.GetEntityByGameObjectID<Ball>(obj.gameObject.GetInstanceID()).CanCelRebouding();
+			_ballMgr.GetEntityByGameObjectID<Ball>(collision.gameObject.GetInstanceID()).CanCelRebouding();
 		}
 	}
 
@@ -354,7 +353,7 @@ public class GamingScene : GameScene
 
 	protected virtual void FailedCheck(Transform transform)
 	{
-		Debug.Log((object)"游戏失败！");
+		Debug.Log("游戏失败！");
 		isTouching = false;
 		// Revive is offered only if revives remain, a rewarded ad named "gift" is ready, and the
 		// incentive_ad switch is on; otherwise the game ends.
@@ -376,7 +375,7 @@ public class GamingScene : GameScene
 		bool isEnd = false;
 		if (_blockMgr.Deal2ReviveGame(transform, out isEnd))
 		{
-			Debug.Log((object)"游戏复活调用成功！");
+			Debug.Log("游戏复活调用成功！");
 		}
 		if (isEnd)
 		{
@@ -467,7 +466,7 @@ public class GamingScene : GameScene
 		}
 		else
 		{
-			Debug.Log((object)"出现异常");
+			Debug.Log("出现异常");
 		}
 		Deal2UpdateGameUIInfo();
 	}
