@@ -7,6 +7,6 @@ public static class MyTools
 	/// </summary>
 	public static void Easy2SeeLogWhatYouWant2See(string logMessage)
 	{
-		Debug.Log((object)("<color=yellow>" + logMessage + "</color>"));
+		Debug.Log("<color=yellow>" + logMessage + "</color>");
 	}
 }
