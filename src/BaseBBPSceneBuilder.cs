@@ -64,17 +64,17 @@ public class BaseBBPSceneBuilder
         _leftWall = new GameObject("LeftWall").AddComponent<BoxCollider2D>();
         _leftWall.size = new Vector2(0.2f, viewRect.height + 1);
         _leftWall.transform.localPosition = new Vector3(-(viewRect.width / 2 + 0.05f), offsetY, 0);
-        _leftWall.gameObject.layer = 8;
+        _leftWall.gameObject.layer = (int)GameLayer.lineup;
 
         _rightWall = new GameObject("RightWall").AddComponent<BoxCollider2D>();
         _rightWall.size = new Vector2(0.2f, viewRect.height + 1);
         _rightWall.transform.localPosition = new Vector3(viewRect.width / 2 + 0.05f, offsetY, 0);
-        _rightWall.gameObject.layer = 8;
+        _rightWall.gameObject.layer = (int)GameLayer.lineup;
 
         _upWall = new GameObject("UpWall").AddComponent<BoxCollider2D>();
         _upWall.size = new Vector2(viewRect.width + 1, 0.2f);
         _upWall.transform.localPosition = new Vector3(0, viewRect.height / 2 + 0.05f + offsetY, 0);
-        _upWall.gameObject.layer = 8;
+        _upWall.gameObject.layer = (int)GameLayer.lineup;
 
         _downWall = new GameObject("DownWall").AddComponent<BoxCollider2D>();
         _downWall.size = new Vector2(viewRect.width + 1, 0.2f);
