@@ -107,9 +107,9 @@ namespace Dalmevia
             UpdateBallsUIMessage(_ballsCount, _extraBallsCount, _ballCountUIPosition);
         }
 
-        private void UpdateBallsUIMessage(int num1,int num2, Vector2 vector)
+        private void UpdateBallsUIMessage(int ballCount,int extraBallCount, Vector2 position)
         {
-            _eventProxy.NotifyChangeBallPositionUI(num1,num2, vector);
+            _eventProxy.NotifyChangeBallPositionUI(ballCount,extraBallCount, position);
         }
 
         #region 公开数据
