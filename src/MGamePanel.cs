@@ -298,11 +298,11 @@ public class MGamePanel : MPanel
     /// <summary>
     /// 剩余行数显示变化
     /// </summary>
-    private void onChangeRemainRow(int config_1)
+    private void onChangeRemainRow(int remainRow)
     {
         // The displayed count is one more than the value received, so a value of 0 shows as 1
         // remaining row.
-        MV.rows_text.text = VTools.GetLanguageText(104002, config_1 + 1);
+        MV.rows_text.text = VTools.GetLanguageText(104002, remainRow + 1);
     }
 
     private void OnChangeScore(int score, float fillCount)
