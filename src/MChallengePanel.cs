@@ -60,15 +60,15 @@ public class MChallengePanel : MPanel
             starNum += V.ArchiveModule<MArchiveModule>().GetStageStarsByIndexFormJson(i);
         }
 
-        string text1 = starMax.ToString();
-        string text2 = starNum.ToString();
-        int cha = text1.Length - text2.Length;
+        string maxText = starMax.ToString();
+        string numText = starNum.ToString();
+        int cha = maxText.Length - numText.Length;
         for (int i = 0; i < cha; i++)
         {
-            text2 = "0" + text2;
+            numText = "0" + numText;
         }
 
-        MV.stars_text.text = text2 + " / " + text1;
+        MV.stars_text.text = numText + " / " + maxText;
 
         base.Open(direct, args);
     }
