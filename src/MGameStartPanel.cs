@@ -245,10 +245,10 @@ public class MGameStartPanel : MPanel
         //是否属于通过 block连接一个子 的状态
         bool isConnect = false;
         // True once the left edge of the current run of joined blocks has been written into
-        // vector3S.
+        // sectionCorners.
         bool isSectionStart = false;//搜索一个区域的开始
         //点的坐标，一个正方形4个
-        Vector2[] vector3S = new Vector2[4];
+        Vector2[] sectionCorners = new Vector2[4];
         //行开始坐标
         int rowstart = panelargs.typeArrays.GetLength(0) - 1;
         // The last array row is drawn at y = -2, and y rises by one per row, so row 0 ends up
@@ -281,14 +281,14 @@ public class MGameStartPanel : MPanel
                     if (isConnect)
                     {
                         //刚才记录的时需要结束的值
-                        vector3S[2] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
-                        vector3S[3] = new Vector2((i - sizeH) * bsize, y * bsize);
+                        sectionCorners[2] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
+                        sectionCorners[3] = new Vector2((i - sizeH) * bsize, y * bsize);
                         //刚才记录的是醉倒的坐标，需要开始下一个了
-                        bPosDic.Add(bcount, vector3S);
+                        bPosDic.Add(bcount, sectionCorners);
                         bcount++;
                         // Starts a new array because the dictionary keeps a reference to the old
                         // one, and reusing it would overwrite the stored shape.
-                        vector3S = new Vector2[4];
+                        sectionCorners = new Vector2[4];
                         isSectionStart = false;
                     }
                     isConnect = false;
@@ -296,38 +296,38 @@ public class MGameStartPanel : MPanel
                     {
                         // The four triangle types differ only in which corner of the cell is left
                         // out.
-                        Vector2[] vector3 = new Vector2[3];
-                        vector3[0] = new Vector2((i - sizeH) * bsize, y * bsize);
-                        vector3[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
-                        vector3[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
-                        bPosDic.Add(bcount, vector3);
+                        Vector2[] triangle = new Vector2[3];
+                        triangle[0] = new Vector2((i - sizeH) * bsize, y * bsize);
+                        triangle[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
+                        triangle[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
+                        bPosDic.Add(bcount, triangle);
                         bcount++;
                     }
                     else if (tempType == 6)
                     {
-                        Vector2[] vector3 = new Vector2[3];
-                        vector3[0] = new Vector2((i - sizeH) * bsize, y * bsize);
-                        vector3[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
-                        vector3[2] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
-                        bPosDic.Add(bcount, vector3);
+                        Vector2[] triangle = new Vector2[3];
+                        triangle[0] = new Vector2((i - sizeH) * bsize, y * bsize);
+                        triangle[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
+                        triangle[2] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
+                        bPosDic.Add(bcount, triangle);
                         bcount++;
                     }
                     else if (tempType == 4)
                     {
-                        Vector2[] vector3 = new Vector2[3];
-                        vector3[0] = new Vector2((i - sizeH) * bsize, y * bsize);
-                        vector3[1] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
-                        vector3[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
-                        bPosDic.Add(bcount, vector3);
+                        Vector2[] triangle = new Vector2[3];
+                        triangle[0] = new Vector2((i - sizeH) * bsize, y * bsize);
+                        triangle[1] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
+                        triangle[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
+                        bPosDic.Add(bcount, triangle);
                         bcount++;
                     }
                     else if (tempType == 5)
                     {
-                        Vector2[] vector3 = new Vector2[3];
-                        vector3[0] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
-                        vector3[1] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
-                        vector3[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
-                        bPosDic.Add(bcount, vector3);
+                        Vector2[] triangle = new Vector2[3];
+                        triangle[0] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
+                        triangle[1] = new Vector2((i - sizeH + 1) * bsize, (y + 1) * bsize);
+                        triangle[2] = new Vector2((i - sizeH + 1) * bsize, y * bsize);
+                        bPosDic.Add(bcount, triangle);
                         bcount++;
                     }
                     //道具16-26
@@ -335,45 +335,45 @@ public class MGameStartPanel : MPanel
                     {
                         // psize / 2 is integer division, giving 16, so the square spans the cell
                         // centre ±16. Example: column 0, y -2 gives x -256..-224, y -106..-74.
-                        vector3S[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        vector3S[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        rcPosDic.Add(rccount, vector3S);
+                        sectionCorners[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        sectionCorners[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        rcPosDic.Add(rccount, sectionCorners);
                         rccount++;
                         // A fresh array, because a run may start in the next cell and must not
                         // overwrite the corners just stored.
-                        vector3S = new Vector2[4];
+                        sectionCorners = new Vector2[4];
                     }
                     else if (tempType == 18)
                     {
-                        vector3S[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        vector3S[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        rrPosDic.Add(rrcount, vector3S);
+                        sectionCorners[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        sectionCorners[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        rrPosDic.Add(rrcount, sectionCorners);
                         rrcount++;
-                        vector3S = new Vector2[4];
+                        sectionCorners = new Vector2[4];
                     }
                     else if (tempType == 20)
                     {
-                        vector3S[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        vector3S[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        rrcPosDic.Add(rrccount, vector3S);
+                        sectionCorners[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        sectionCorners[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        rrcPosDic.Add(rrccount, sectionCorners);
                         rrccount++;
-                        vector3S = new Vector2[4];
+                        sectionCorners = new Vector2[4];
                     }
                     else if (tempType == 24)
                     {
-                        vector3S[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        vector3S[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
-                        vector3S[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
-                        sPosDic.Add(scount, vector3S);
+                        sectionCorners[0] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        sectionCorners[1] = new Vector2((i - sizeH + 0.5f) * bsize - psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[2] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize + psize / 2);
+                        sectionCorners[3] = new Vector2((i - sizeH + 0.5f) * bsize + psize / 2, (y + 0.5f) * bsize - psize / 2);
+                        sPosDic.Add(scount, sectionCorners);
                         scount++;
-                        vector3S = new Vector2[4];
+                        sectionCorners = new Vector2[4];
                     }
                 }
                 //刚才是空白，但是没记录，需要记录
@@ -381,8 +381,8 @@ public class MGameStartPanel : MPanel
                 {
                     // Left edge of a new run: bottom-left, then top-left. The corners at index 2
                     // and 3 are filled when the run ends.
-                    vector3S[0] = new Vector2((i - sizeH) * bsize, y * bsize);
-                    vector3S[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
+                    sectionCorners[0] = new Vector2((i - sizeH) * bsize, y * bsize);
+                    sectionCorners[1] = new Vector2((i - sizeH) * bsize, (y + 1) * bsize);
                     isSectionStart = true;
                 }
             }
@@ -391,12 +391,12 @@ public class MGameStartPanel : MPanel
             {
                 // A run reaching the end of the row closes at the grid's right edge, the column
                 // count minus 4.5, times 60.
-                vector3S[2] = new Vector2((panelargs.typeArrays.GetLength(1) - sizeH) * bsize, (y + 1) * bsize);
-                vector3S[3] = new Vector2((panelargs.typeArrays.GetLength(1) - sizeH) * bsize, y * bsize);
+                sectionCorners[2] = new Vector2((panelargs.typeArrays.GetLength(1) - sizeH) * bsize, (y + 1) * bsize);
+                sectionCorners[3] = new Vector2((panelargs.typeArrays.GetLength(1) - sizeH) * bsize, y * bsize);
                 //刚才记录的是醉倒的坐标，需要开始下一个了
-                bPosDic.Add(bcount, vector3S);
+                bPosDic.Add(bcount, sectionCorners);
                 bcount++;
-                vector3S = new Vector2[4];
+                sectionCorners = new Vector2[4];
             }
             rowstart--;
             y++;
