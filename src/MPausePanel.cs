@@ -320,7 +320,7 @@ public class MPausePanel : MPanel {
         NYpos = Mathf.CeilToInt((Screen.height - NHeight) / 2.0f);
         // Worked example on a 720x1280 screen: width is 580 and X is 70. Height is 550, and Y is
         // ceil(730/2) = 365, plus 125, giving 490.
-        NYpos += Mathf.CeilToInt((((float)125) / BaseScreenWidth) * Screen.width);
+        NYpos += Mathf.CeilToInt((125f / BaseScreenWidth) * Screen.width);
     }
 
 }
