@@ -133,7 +133,7 @@ public class MRevivePanel : MPanel {
                     UnityEngine.Debug.Log("花钱复活");
                 });
 
-                MagicSDKUtil.MagicUMUse("revive", 1, (double)costcoint);
+                MagicSDKUtil.MagicUMUse("revive", 1, costcoint);
             }
         }
         else {
