@@ -214,7 +214,7 @@ namespace Dalmevia
         public void ShootBall(float angle, IAimStrategy aimStrategy = null)
         {
             //不是同一种策略频繁切换产生的消息让踢出去
-            if (_aimStrategy != (object)aimStrategy)
+            if (_aimStrategy != aimStrategy)
             {
                 throw new InvalidOperationException();
             }
