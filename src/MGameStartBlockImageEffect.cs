@@ -31,10 +31,10 @@ public class MGameStartBlockImageEffect : BaseMeshEffect {
                 if (dt2Pos.Length == 4)
                 {
                     // A quad becomes two triangles that share vertices 0 and 2.
-                    vh.AddVert((Vector3)dt2Pos[0], color32, new Vector2(0f, 0f));
-                    vh.AddVert((Vector3)dt2Pos[1], color32, new Vector2(0f, 1f));
-                    vh.AddVert((Vector3)dt2Pos[2], color32, new Vector2(1f, 1f));
-                    vh.AddVert((Vector3)dt2Pos[3], color32, new Vector2(1f, 0f));
+                    vh.AddVert(dt2Pos[0], color32, new Vector2(0f, 0f));
+                    vh.AddVert(dt2Pos[1], color32, new Vector2(0f, 1f));
+                    vh.AddVert(dt2Pos[2], color32, new Vector2(1f, 1f));
+                    vh.AddVert(dt2Pos[3], color32, new Vector2(1f, 0f));
 
                     vh.AddTriangle(tempIndex + 0, tempIndex + 1, tempIndex + 2);
                     vh.AddTriangle(tempIndex + 0, tempIndex + 2, tempIndex + 3);
@@ -44,9 +44,9 @@ public class MGameStartBlockImageEffect : BaseMeshEffect {
                 }
                 else if (dt2Pos.Length == 3)
                 {
-                    vh.AddVert((Vector3)dt2Pos[0], color32, new Vector2(0f, 0f));
-                    vh.AddVert((Vector3)dt2Pos[1], color32, new Vector2(0f, 1f));
-                    vh.AddVert((Vector3)dt2Pos[2], color32, new Vector2(1f, 1f));
+                    vh.AddVert(dt2Pos[0], color32, new Vector2(0f, 0f));
+                    vh.AddVert(dt2Pos[1], color32, new Vector2(0f, 1f));
+                    vh.AddVert(dt2Pos[2], color32, new Vector2(1f, 1f));
                     vh.AddTriangle(tempIndex + 0, tempIndex + 1, tempIndex + 2);
                     tempIndex += 3;
                 }

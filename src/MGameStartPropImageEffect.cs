@@ -29,10 +29,10 @@ public class MGameStartPropImageEffect : BaseMeshEffect
                 Vector2[] dt2Pos = Dict2BlocksVector[i];
                 if (dt2Pos.Length == 4)
                 {
-                    vh.AddVert((Vector3)dt2Pos[0], Color.white, new Vector2(0f, 0f));
-                    vh.AddVert((Vector3)dt2Pos[1], Color.white, new Vector2(0f, 1f));
-                    vh.AddVert((Vector3)dt2Pos[2], Color.white, new Vector2(1f, 1f));
-                    vh.AddVert((Vector3)dt2Pos[3], Color.white, new Vector2(1f, 0f));
+                    vh.AddVert(dt2Pos[0], Color.white, new Vector2(0f, 0f));
+                    vh.AddVert(dt2Pos[1], Color.white, new Vector2(0f, 1f));
+                    vh.AddVert(dt2Pos[2], Color.white, new Vector2(1f, 1f));
+                    vh.AddVert(dt2Pos[3], Color.white, new Vector2(1f, 0f));
 
                     vh.AddTriangle(tempIndex + 0, tempIndex + 1, tempIndex + 2);
                     vh.AddTriangle(tempIndex + 0, tempIndex + 2, tempIndex + 3);
