@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static TestGame;
 
-/// <summary>Purchases (job 16) through the game's own code: Unity IAP answers unpaid unless a test sets the store to pay.</summary>
+/// <summary>Purchases through the game's own code: Unity IAP answers unpaid unless a test sets the store to pay.</summary>
 public class PurchaseTests : IDisposable
 {
     public void Dispose()
