@@ -311,17 +311,15 @@ public class UISliderViewController<T,M> where T: Dalmevia.VUIComponent, ISlider
         }
         if (!_isDraging)
         {
-            // The 1-based argument is converted to 0-based before comparing with the current index.
-            if (PreItemIndex != (int)index - 1)
+            // The 1-based argument becomes the 0-based index; the items are refreshed even when that page
+            // is already current, so an open shows the latest data.
+            PreItemIndex = (int)index - 1;
+            _sliderIndex = PreItemIndex;
+            RefleshItemsFromPreItemIndex();
+            ResetSliderDataForAutoSlider();
+            if (onPageChange != null)
             {
-                PreItemIndex = (int)index - 1;
-                _sliderIndex = PreItemIndex;
-                RefleshItemsFromPreItemIndex();
-                ResetSliderDataForAutoSlider();
-                if (onPageChange != null)
-                {
-                    onPageChange(PreItemIndex);
-                }
+                onPageChange(PreItemIndex);
             }
         }
     }

@@ -94,6 +94,16 @@ public class FlowTests
         Assert.True(OnTop<MGameStartPanel>());
         Assert.Equal(1001, ((GamingScene)V.SceneMudule().currentScene).blockMgr.stageKey);
         Assert.Contains("Level 1", player.Screen());
+        // After a 3-star pass the reopened list shows the row's new share of stars.
+        Click(player, "gamestart_panel(Clone)/play_button");
+        GamingScene scene = (GamingScene)V.SceneMudule().currentScene;
+        scene.blockMgr.CalculateCrashedScore(400, Vector3.zero);
+        scene.Deal2FinishedGame();
+        player.Idle();
+        Click(player, "over_panel(Clone)/back_button");
+        Click(player, "home_panel(Clone)/stage_button");
+        player.Idle();
+        Assert.Contains("33%", player.Screen());
     }
 
     [Fact]
