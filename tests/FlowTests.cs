@@ -92,11 +92,11 @@ public class FlowTests
         Assert.True(OnTop<MChallengePanel>());
         Click(player, FirstLevel);
         Assert.True(OnTop<MGameStartPanel>());
-        Assert.Equal(1001, ((GamingScene)V.SceneMudule().currentScene).blockMgr.stageKey);
+        GamingScene scene = (GamingScene)V.SceneMudule().currentScene;
+        Assert.Equal(1001, scene.blockMgr.stageKey);
         Assert.Contains("Level 1", player.Screen());
         // After a 3-star pass the reopened list shows the row's new share of stars.
         Click(player, "gamestart_panel(Clone)/play_button");
-        GamingScene scene = (GamingScene)V.SceneMudule().currentScene;
         scene.blockMgr.CalculateCrashedScore(400, Vector3.zero);
         scene.Deal2FinishedGame();
         player.Idle();
