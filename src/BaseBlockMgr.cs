@@ -890,9 +890,6 @@ public abstract class BaseBlockMgr : VLogic
     /// </summary>
     protected void MoveBlocksDownOneLine(int animLine = 1)
     {
-        // This must be set before the early returns: Deal2ParentTFMoved adds _moveAnimLine to
-        // _parentDownCounter when the current move finishes.
-        _moveAnimLine = animLine;
         // A pending cancel only absorbs a normal one-row drop. Upward moves (animLine = -1) or
         // multi-row moves are never cancelled and leave the counter unchanged.
         if (_isNeed2CanelNextDownAction > 0 && animLine == 1)
@@ -905,8 +902,10 @@ public abstract class BaseBlockMgr : VLogic
         }
 
         // Only one move can run at a time; a request made while a move is in progress is dropped,
-        // not queued. _moveAnimLine has already been overwritten above, though.
+        // not queued, and leaves _moveAnimLine to the move in progress.
         if (_needToMoveDown || _needToMoveCenter) { return; }
+        // Deal2ParentTFMoved adds _moveAnimLine to _parentDownCounter when this move finishes.
+        _moveAnimLine = animLine;
         
         if (_blockParentTf != null)
         {

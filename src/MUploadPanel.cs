@@ -23,6 +23,7 @@ public class MUploadPanel : MPanel
     {
         base.DoStart();
         MV = GetView<MUploadPanelView>();
+        MV.close_button.onClick.AddListener(OnClose);
     }
 
     

@@ -351,7 +351,9 @@ namespace Dalmevia
                     webRequest = UnityWebRequest.GetAssetBundle(this.url, this.hash128, 0);
                     if(url.Contains("http"))
                     {
-                        webRequest.timeout = 3;
+                        // The timeout bounds the whole download, so it leaves time for a full
+                        // bundle on an ordinary connection.
+                        webRequest.timeout = 30;
                     }
                     webRequest.SendWebRequest();
                 }

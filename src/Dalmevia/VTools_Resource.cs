@@ -182,9 +182,9 @@ namespace Dalmevia
 			{
 				VBundleInfo depend;
 				string[] depends = manifest.GetDirectDependencies(bundleInfo.bundleName);
-				bool isLoop = false;
 				for (int j = 0, jmax = depends.Length; j < jmax; ++j)
 				{
+					bool isLoop = false;
 					// Walks the parent chain; a dependency already among its ancestors would
 					// recurse forever.
 					VBundleInfo loop = bundleInfo;
@@ -199,8 +199,7 @@ namespace Dalmevia
 							loop = loop.parentBundle;
 					}
 
-					// Once isLoop is set it stays true, so every later dependency of this bundle
-					// is skipped too.
+					// Only the dependency that closes the loop is skipped.
 					if (!isLoop)
 					{
 						depend = new VBundleInfo(depends[j], manifest.GetAssetBundleHash(depends[j]), bundleInfo);
